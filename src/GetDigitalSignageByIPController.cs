@@ -1,0 +1,21 @@
+using Dorrabex.QMagic.WebApi.Models;
+using System.Net;
+using System.Net.Http;
+using System.Web.Http;
+using Dorrabex.QMagic.WebApi.Helpers;
+
+namespace Dorrabex.QMagic.WebApi.Controllers
+{
+    /// <summary>
+    /// Web API Controllers
+    /// </summary>
+    public class GetDigitalSignageByIPController : BaseApiController
+    {
+        [HttpGet]
+        public qmDigitalSignage Get(string IPAddress)
+        {
+            QMagicDataService dataService = new QMagicDataService();
+            return dataService.GetDigitalSignageByIP(IPAddress);
+        }
+    }
+}

@@ -1,0 +1,19 @@
+using Dorrabex.QMagic.WebApi.Helpers;
+using Dorrabex.QMagic.WebApi.Models;
+using System.Web.Http;
+
+namespace Dorrabex.QMagic.WebApi.Controllers
+{
+    public class GetKioskScreenByIdController : BaseApiController
+    {
+        [HttpGet]
+        public qmScreenDesign GetKioskScreenById(int ScreenID)
+        {
+            QMagicDataService uow = new QMagicDataService();
+
+            var KioskScreenDesign = uow.GetKioskScreenById(ScreenID);
+
+            return KioskScreenDesign;
+        }
+    }
+}

@@ -1,0 +1,23 @@
+using Dorrabex.QMagic.WebApi.Models;
+using System.Net;
+using System.Net.Http;
+using System.Web.Http;
+using Dorrabex.QMagic.WebApi.Helpers;
+
+
+namespace Dorrabex.QMagic.WebApi.Controllers
+{
+    /// <summary>
+    /// Web API Controllers
+    /// </summary>
+    public class GetOnlyKioskByIPAddressController : BaseApiController
+    {
+        //IPAdresine göre kiosk bilgisi getirir.
+        [HttpGet]
+        public qmKiosk Get(string IPAddress)
+        {
+            QMagicDataService dataService = new QMagicDataService();
+            return dataService.GetOnlyKioskByIPAddress(IPAddress);           
+        }
+    }
+}

@@ -1,0 +1,20 @@
+using Dorrabex.QMagic.WebApi.Helpers;
+using Dorrabex.QMagic.WebApi.Models;
+using Dorrabex.QMagic.WebApi.UnitOfWorks;
+using System.Collections.Generic;
+using System.Web.Http;
+
+namespace Dorrabex.QMagic.WebApi.Controllers
+{
+    public class ServiceMacroNextTicketController : BaseApiController
+    {
+        [HttpGet]
+        public List<qmTicket> Get(int TerminalID, int? MacroID)
+        {
+            QMagicDataService uow = new QMagicDataService();
+
+            var AssignedTicket = uow.ServiceMacroNextTicket(TerminalID, MacroID);
+            return AssignedTicket;
+        }
+    }
+}

@@ -1,0 +1,19 @@
+using Dorrabex.QMagic.WebApi.Helpers;
+using Dorrabex.QMagic.WebApi.Models;
+using Dorrabex.QMagic.WebApi.UnitOfWorks;
+using System.Web.Http;
+
+namespace Dorrabex.QMagic.WebApi.Controllers
+{
+    public class TicketNoShowController : BaseApiController
+    {
+        [HttpPut]
+        public bool TicketNoShow(int TicketID)
+        {
+            QMagicDataService uow = new QMagicDataService();
+
+            var result = uow.TicketNoShow(TicketID);
+            return result;
+        }
+    }
+}
