@@ -7,7 +7,7 @@ namespace Dorrabex.QMagic.WebApi.Controllers
     public class GetLastCalledTicketByTerminalController : BaseApiController
     {
         [HttpGet]
-        private qmTicket GetLastCalledTicketByTerminal (int TerminalID)
+        public qmTicket GetLastCalledTicketByTerminal (int TerminalID)
         {
             var dataService = new QMagicDataService();
             return dataService.GetLastCalledTicketByTerminal(TerminalID);

@@ -3,7 +3,7 @@ using System.Web.Http;
 
 namespace Dorrabex.QMagic.WebApi.Controllers
 {
-    public class GetServerTime : BaseApiController
+    public class GetServerTimeController : BaseApiController
     {
         [HttpGet]
         public DateTime Get()

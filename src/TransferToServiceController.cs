@@ -1,6 +1,5 @@
 using Dorrabex.QMagic.WebApi.Helpers;
 using Dorrabex.QMagic.WebApi.Models;
-using Dorrabex.QMagic.WebApi.UnitOfWorks;
 using System.Web.Http;
 
 namespace Dorrabex.QMagic.WebApi.Controllers

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Web;
 using Dorrabex.QMagic.WebApi.Models;
-using Dorrabex.QMagic.WebApi.Services;
 using System.Data.Entity;
 using System.Xml.Linq;
 using Dorrabex.QMagic.WebApi.XTO;

@@ -1,0 +1,11 @@
+using System.ComponentModel.DataAnnotations;
+
+namespace Dorrabex.QMagic.WebApi.Models
+{
+    public class qmSurveyFill
+    {
+        [Key]
+        public int SurveyFillID { get; set; }
+        public int TicketID { get; set; }
+    }
+}
