@@ -15,7 +15,7 @@ namespace Dorrabex.QMagic.WebApi.Controllers
             httpClientHandler.ClientCertificateOptions = ClientCertificateOption.Manual;
             using (var client = new HttpClient(httpClientHandler))
             {
-                client.BaseAddress = new Uri("https://smsgate.example:9443/");
+                client.BaseAddress = new Uri(System.Configuration.ConfigurationManager.AppSettings["SmsGatewayUrl"]);
                 var requestTask = client.GetAsync("api" +
                     "?action=sendmessage" +
                     "&username=YOUR_SMS_USERNAME" +

@@ -69,8 +69,7 @@ namespace Dorrabex.QMagic.WebApi.Helpers
 
         /// <summary>
         /// Looks up the screen design assigned to the kiosk at this IP address. With no matching
-        /// kiosk, the returned design is an empty object; the placeholder name is set on a
-        /// different instance and is not returned.
+        /// kiosk, the returned design carries the placeholder name "404 Not Found".
         /// </summary>
         public Models.qmScreenDesign GetKioskScreenDesign(string IPAddress)
         {
@@ -92,7 +91,7 @@ namespace Dorrabex.QMagic.WebApi.Helpers
                 }
                 else
                 {
-                    design.DesignName = "404 Not Found";
+                    screendesign.DesignName = "404 Not Found";
                 }
             }
             return screendesign;
@@ -537,16 +536,14 @@ namespace Dorrabex.QMagic.WebApi.Helpers
             return arrowDirection;
         }
         /// <summary>
-        /// Returns up to ten tickets called at this terminal. The order is ascending by calling
-        /// time, so these are the earliest calls, not the latest; with more than ten calls, newer
-        /// ones are left out.
+        /// Returns the ten tickets called last at this terminal, the latest call first.
         /// </summary>
         public List<Models.qmTicket> GetLastTenTicketFromTerminal(int TerminalID)
         {
             List<Models.qmTicket> selectedTickets = new List<Models.qmTicket>();
             using (QMagicEntities db = new QMagicEntities())
             {
-                List<Models.qmTicket> tickets = db.qmTicket.Where(x => x.CalledTerminalID == TerminalID).OrderBy(x => x.CallingTime).Take(10).ToList();
+                List<Models.qmTicket> tickets = db.qmTicket.Where(x => x.CalledTerminalID == TerminalID).OrderByDescending(x => x.CallingTime).Take(10).ToList();
                 foreach (var ticket in tickets)
                 {
                     // The copy carries only the fields below; user, segment and appointment fields

@@ -116,7 +116,7 @@ namespace Dorrabex.QMagic.WebApi.Helpers
                 // working hours gets a placeholder ticket instead of a number. The placeholder is
                 // never stored. The comparisons are strict, so a request at exactly PauseStart or
                 // PauseEnd still gets a real number.
-                if ((nowTime > service.PauseStart && nowTime < service.PauseEnd || nowTime < service.WorkTimeStart && nowTime > service.WorkTimeFinish) && !service.Is24Hours)
+                if ((nowTime > service.PauseStart && nowTime < service.PauseEnd || nowTime < service.WorkTimeStart || nowTime > service.WorkTimeFinish) && !service.Is24Hours)
                 {
                     // The PAUSE placeholder carries BranchID 1, number 0 and no SegmentID,
                     // whatever was requested. Callers recognise it by the prefix "PAUSE".
