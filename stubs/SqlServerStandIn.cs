@@ -49,7 +49,7 @@ namespace Dorrabex.QMagic.WebApi.Stubs
         {
             sql = sql.Replace("[dbo].", "").Replace("INSERT [", "INSERT INTO [").Replace("DELETE [", "DELETE FROM [");
             sql = Regex.Replace(sql, @"(VALUES \((?>[^()]+|\((?<d>)|\)(?<-d>))*\))\s*SELECT", "$1;\nSELECT");
-            sql = sql.Replace("@@ROWCOUNT", "changes()").Replace("scope_identity()", "last_insert_rowid()");
+            sql = sql.Replace("@@ROWCOUNT", "changes()").Replace("scope_identity()", "last_insert_rowid()").Replace("varchar(max)", "varchar");
             sql = Regex.Replace(sql, @"SysDateTime\(\)", "datetime('now','localtime')");
             sql = Regex.Replace(sql, @"\bN'", "'");
             var parts = new[] { "year", "%Y", "month", "%m", "day", "%d", "hour", "%H", "minute", "%M", "second", "%S" };
