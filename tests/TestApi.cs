@@ -62,7 +62,8 @@ namespace Dorrabex.QMagic.WebApi.Tests
             Scalar(sql, args);
         }
 
-        public object Scalar(string sql, params object[] args)
+        /// <summary>The first column of the first row, as text.</summary>
+        public string Scalar(string sql, params object[] args)
         {
             using (var connection = new SqliteConnection("Data Source=" + Path.Combine(directory, "QMagic.db")))
             using (var command = new SqliteCommand(sql, connection))
@@ -72,7 +73,7 @@ namespace Dorrabex.QMagic.WebApi.Tests
                 {
                     command.Parameters.AddWithValue("@p" + i, args[i]);
                 }
-                return command.ExecuteScalar();
+                return Convert.ToString(command.ExecuteScalar(), System.Globalization.CultureInfo.InvariantCulture);
             }
         }
 
