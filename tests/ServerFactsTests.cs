@@ -8,6 +8,14 @@ namespace Dorrabex.QMagic.WebApi.Tests
     public class ServerFactsTests
     {
         [Fact]
+        public void HomePageShowsItsTitle()
+        {
+            var result = (System.Web.Mvc.ViewResult)new Controllers.HomeController().Index();
+            Assert.Equal("", result.ViewName);
+            Assert.Equal("API Home", result.ViewBag.Title);
+        }
+
+        [Fact]
         public void ServerFactsComeFromTheClockAndTheConfigurationRow()
         {
             using (var api = new TestApi())
