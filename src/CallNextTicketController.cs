@@ -36,8 +36,8 @@ namespace Dorrabex.QMagic.WebApi.Controllers
 
                     if (CallTicket != null)
                     {
-                        qmTransfer qmTransfer = db.qmTransfer.Where(x => x.TicketID == CallTicket.TicketID).FirstOrDefault();
-                        qmTransferService qmTransferService = db.qmTransferService.Where(x => x.TicketID == CallTicket.TicketID).FirstOrDefault();
+                        qmTransfer qmTransfer = db.qmTransfer.Where(x => x.TicketID == CallTicket.TicketID && (x.TransferCalled == null || x.TransferCalled == false)).FirstOrDefault();
+                        qmTransferService qmTransferService = db.qmTransferService.Where(x => x.TicketID == CallTicket.TicketID && (x.TransferCalled == null || x.TransferCalled == false)).FirstOrDefault();
                         if (qmTransfer != null || qmTransferService != null)
                         {
                             if (qmTransfer != null)
@@ -100,6 +100,7 @@ namespace Dorrabex.QMagic.WebApi.Controllers
                 catch (Exception)
                 {
                     transaction.Rollback();
+                    throw;
                 }
             }
             qmTicket sendTicket = new qmTicket();

@@ -1,7 +1,7 @@
 using Dorrabex.QMagic.WebApi.Helpers;
 using Dorrabex.QMagic.WebApi.Models;
 using System.Linq;
-
+using System.Net;
 using System.Web.Http;
 
 namespace Dorrabex.QMagic.WebApi.Controllers
@@ -15,6 +15,7 @@ namespace Dorrabex.QMagic.WebApi.Controllers
             using (var db = new QMagicEntities())
             {
                 var Display = db.qmMainDisplay.Where(x => x.MainDisplayID == MainDisplayID).FirstOrDefault();
+                if (Display == null) throw new HttpResponseException(HttpStatusCode.NotFound);
                 qmMainDisplay result = new qmMainDisplay()
                 {
                     ArabicTime = Display.ArabicTime,

@@ -1,4 +1,5 @@
 using Dorrabex.QMagic.WebApi.Models;
+using System.Net;
 using System.Web.Http;
 
 namespace Dorrabex.QMagic.WebApi.Controllers
@@ -12,6 +13,7 @@ namespace Dorrabex.QMagic.WebApi.Controllers
             using (var db = new QMagicEntities())
             {
                 var Status = db.qmStatus.Find(StatusID);
+                if (Status == null) throw new HttpResponseException(HttpStatusCode.NotFound);
                 var result = new qmStatus()
                 {
                     StatusColor = Status.StatusColor,

@@ -23,9 +23,9 @@ namespace Dorrabex.QMagic.WebApi.Helpers
                 foreach (var ticket in parkTickets)
                 {
                     var thisticket = ctx.qmTicket.Find(ticket.TicketID);
-                    // Any "Called From Park" row for this terminal, on any date, drops the ticket.
-                    // A recall from another terminal does not.
-                    var CalledFromPark = ctx.qmTicketHistory.Where(x => x.TakedAction == "Called From Park").Where(y => y.TerminalID == _TerminalID).Where(z => z.TicketID == thisticket.TicketID).FirstOrDefault();
+                    // A "Called From Park" row for this terminal at or after this park drops the
+                    // ticket. A recall from another terminal does not.
+                    var CalledFromPark = ctx.qmTicketHistory.Where(x => x.TakedAction == "Called From Park").Where(y => y.TerminalID == _TerminalID).Where(z => z.TicketID == thisticket.TicketID && z.ActionTime >= ticket.ActionTime).FirstOrDefault();
                     if (CalledFromPark == null)
                     {
                         // Only these fields are copied. AppointmentID, CustomerID, TicketNote and
@@ -155,8 +155,8 @@ namespace Dorrabex.QMagic.WebApi.Helpers
             using (var ctx = new QMagicEntities())
             {
                 // A prefix match within the service is tried first. A number range is consulted
-                // only when no segment carries this prefix.
-                segment = ctx.qmSegment.Where(x => x.SegmentPrefix == TicketPrefix).Where(y => y.ServiceID == ServiceID).FirstOrDefault();
+                // only when the ticket has no prefix or no segment carries it.
+                segment = ctx.qmSegment.Where(x => TicketPrefix != null && x.SegmentPrefix == TicketPrefix).Where(y => y.ServiceID == ServiceID).FirstOrDefault();
                 if (segment == null)
                 {
                     // If ranges overlap, FirstOrDefault picks whichever matching segment the

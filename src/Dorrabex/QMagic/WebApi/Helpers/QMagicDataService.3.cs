@@ -22,10 +22,10 @@ namespace Dorrabex.QMagic.WebApi.Helpers
             //Close Finished Tickets
             using (QMagicEntities dbcontext = new QMagicEntities())
             {
-                // The highest TicketID called at this desk counts as its current customer. Only a
+                // The ticket called last at this desk counts as its current customer. Only a
                 // ticket with no EndTime is closed, so calling again after the ticket is already
                 // ended changes nothing.
-                var LastCustomer = dbcontext.qmTicket.Where(x => x.CalledTerminalID == TerminalID).OrderByDescending(x => x.TicketID).FirstOrDefault();
+                var LastCustomer = dbcontext.qmTicket.Where(x => x.CalledTerminalID == TerminalID).OrderByDescending(x => x.CallingTime).FirstOrDefault();
                 if (LastCustomer != null)
                 {
                     // A null EndTime means the ticket is still being served at this desk.
@@ -37,10 +37,10 @@ namespace Dorrabex.QMagic.WebApi.Helpers
                     }               
 
                 }
-                else
+                // Transferred tickets served at this desk are closed as well.
                 {
                     //TT
-                    var LastTT = dbcontext.qmTransfer.Where(x => x.TerminalID == TerminalID).Where(x=>x.TransferCalled == true).OrderByDescending(x => x.TransferID).FirstOrDefault();
+                    var LastTT = dbcontext.qmTransfer.Where(x => x.TransferTerminalID == TerminalID).Where(x=>x.TransferCalled == true).OrderByDescending(x => x.TransferID).FirstOrDefault();
                     if (LastTT != null)
                     {
                         var LastCusTrans = dbcontext.qmTicket.Find(LastTT.TicketID);
@@ -57,7 +57,7 @@ namespace Dorrabex.QMagic.WebApi.Helpers
                     }
 
                     //ST
-                    var LastST = dbcontext.qmTransferService.Where(x => x.TerminalID == TerminalID).Where(x => x.TransferCalled == true).OrderByDescending(x => x.TransferServiceID).FirstOrDefault();
+                    var LastST = dbcontext.qmTransferService.Where(x => x.CalledTerminalID == TerminalID).Where(x => x.TransferCalled == true).OrderByDescending(x => x.TransferServiceID).FirstOrDefault();
                     // Service transfers are checked independently of desk transfers. When both
                     // exist, both tickets can be closed in the same call.
                     if (LastST != null)
@@ -94,6 +94,7 @@ namespace Dorrabex.QMagic.WebApi.Helpers
                     using (QMagicEntities dbc = new QMagicEntities())
                     {
                         qmAppointment appointment = dbc.qmAppointment.Find(appointmentid);
+                        if (appointment == null) continue;
 
                         DateTime right = DateTime.Now;
                         // The window allows tickets printed up to 59 seconds from now. Anything
@@ -148,6 +149,10 @@ namespace Dorrabex.QMagic.WebApi.Helpers
 
                         }
                     }
+                    if (returnTicket != null && returnTicket.TicketID != 0)
+                    {
+                        break;
+                    }
                 }
 
                 if (item.Attribute("type").Value == "TT")
@@ -171,9 +176,8 @@ namespace Dorrabex.QMagic.WebApi.Helpers
                                 // read. This means it will not be offered again even if the ticket
                                 // is not found.
                                 selectedtt.TransferCalled = true;
-                                // TransferCallTime keeps hour and minute only, because it is
-                                // parsed back from the short time string.
-                                selectedtt.TransferCallTime = TimeSpan.Parse(DateTime.Now.ToShortTimeString());
+                                // TransferCallTime keeps hour and minute only.
+                                selectedtt.TransferCallTime = new TimeSpan(DateTime.Now.Hour, DateTime.Now.Minute, 0);
                                 dbcontext.Entry(selectedtt).State = System.Data.Entity.EntityState.Modified;
                                 dbcontext.SaveChanges();
                                 qmTicket ticket = dbcontext.qmTicket.Find((int)selectedtt.TicketID);
@@ -209,27 +213,29 @@ namespace Dorrabex.QMagic.WebApi.Helpers
                             if (selectedtt != null)
                             {
                                 selectedtt.TransferCalled = true;
-                                selectedtt.TransferCallTime = TimeSpan.Parse(DateTime.Now.ToShortTimeString());
+                                selectedtt.TransferCallTime = new TimeSpan(DateTime.Now.Hour, DateTime.Now.Minute, 0);
                                 dbcontext.Entry(selectedtt).State = System.Data.Entity.EntityState.Modified;
                                 qmTicket ticket = dbcontext.qmTicket.Find((int)selectedtt.TicketID);
 
-                                returnTicket.BranchID = ticket.BranchID;
-                                returnTicket.CalledTerminalID = ticket.CalledTerminalID;
-                                returnTicket.CalledUserID = LoginUserID;
-                                if (returnTicket.CallingTime == null)
+                                if (ticket != null)
                                 {
-                                    returnTicket.CallingTime = ticket.CallingTime;
+                                    returnTicket.BranchID = ticket.BranchID;
+                                    returnTicket.CalledTerminalID = ticket.CalledTerminalID;
+                                    returnTicket.CalledUserID = LoginUserID;
+                                    if (returnTicket.CallingTime == null)
+                                    {
+                                        returnTicket.CallingTime = ticket.CallingTime;
+                                    }
+                                    returnTicket.EndTime = DateTime.Now;
+                                    returnTicket.NoShow = ticket.NoShow;
+                                    returnTicket.PrintTime = ticket.PrintTime;
+                                    returnTicket.ServiceID = ticket.ServiceID;
+                                    returnTicket.TicketID = ticket.TicketID;
+                                    returnTicket.TicketNumber = ticket.TicketNumber;
+                                    returnTicket.TicketPrefix = ticket.TicketPrefix;
                                 }
-                                returnTicket.EndTime = DateTime.Now;
-                                returnTicket.NoShow = ticket.NoShow;
-                                returnTicket.PrintTime = ticket.PrintTime;
-                                returnTicket.ServiceID = ticket.ServiceID;
-                                returnTicket.TicketID = ticket.TicketID;
-                                returnTicket.TicketNumber = ticket.TicketNumber;
-                                returnTicket.TicketPrefix = ticket.TicketPrefix;
 
-                                // The transfer flag is only persisted after the copy completes.
-                                // Unlike the branch above, a missing ticket is not guarded.
+                                // The transfer flag is persisted even when its ticket is gone.
                                 dbcontext.SaveChanges();
                             }
 
@@ -262,7 +268,7 @@ namespace Dorrabex.QMagic.WebApi.Helpers
                             if (selectedtt != null)
                             {
                                 selectedtt.TransferCalled = true;
-                                selectedtt.TransferCallTime = TimeSpan.Parse(DateTime.Now.ToShortTimeString());
+                                selectedtt.TransferCallTime = new TimeSpan(DateTime.Now.Hour, DateTime.Now.Minute, 0);
                                 // Recording the calling desk here is what allows the
                                 // close-previous step to find this transfer on the desk's next
                                 // call.
@@ -270,20 +276,23 @@ namespace Dorrabex.QMagic.WebApi.Helpers
                                 dbcontext.Entry(selectedtt).State = System.Data.Entity.EntityState.Modified;
                                 qmTicket ticket = dbcontext.qmTicket.Find((int)selectedtt.TicketID);
 
-                                returnTicket.BranchID = ticket.BranchID;
-                                returnTicket.CalledTerminalID = ticket.CalledTerminalID;
-                                returnTicket.CalledUserID = LoginUserID;
-                                if (returnTicket.CallingTime == null)
+                                if (ticket != null)
                                 {
-                                    returnTicket.CallingTime = ticket.CallingTime;
+                                    returnTicket.BranchID = ticket.BranchID;
+                                    returnTicket.CalledTerminalID = ticket.CalledTerminalID;
+                                    returnTicket.CalledUserID = LoginUserID;
+                                    if (returnTicket.CallingTime == null)
+                                    {
+                                        returnTicket.CallingTime = ticket.CallingTime;
+                                    }
+                                    returnTicket.EndTime = DateTime.Now;
+                                    returnTicket.NoShow = ticket.NoShow;
+                                    returnTicket.PrintTime = ticket.PrintTime;
+                                    returnTicket.ServiceID = ticket.ServiceID;
+                                    returnTicket.TicketID = ticket.TicketID;
+                                    returnTicket.TicketNumber = ticket.TicketNumber;
+                                    returnTicket.TicketPrefix = ticket.TicketPrefix;
                                 }
-                                returnTicket.EndTime = DateTime.Now;
-                                returnTicket.NoShow = ticket.NoShow;
-                                returnTicket.PrintTime = ticket.PrintTime;
-                                returnTicket.ServiceID = ticket.ServiceID;
-                                returnTicket.TicketID = ticket.TicketID;
-                                returnTicket.TicketNumber = ticket.TicketNumber;
-                                returnTicket.TicketPrefix = ticket.TicketPrefix;
 
                                 dbcontext.SaveChanges();
                                 // The first st entry with a pending transfer wins, and the
@@ -400,9 +409,9 @@ namespace Dorrabex.QMagic.WebApi.Helpers
                             }
                         }
                     }
-                    // returnTicket here may still be the object from an earlier macro line. If an
-                    // earlier FIFO line set it to null, this dereference would throw.
-                    if (returnTicket.TicketID != 0)
+                    // returnTicket here may still be the object from an earlier macro line, or null
+                    // after an earlier FIFO line.
+                    if (returnTicket != null && returnTicket.TicketID != 0)
                     {
                         break;
                     }
@@ -417,14 +426,13 @@ namespace Dorrabex.QMagic.WebApi.Helpers
                         {
                             nextFifo.Add(getTicket);
                         }
+                    }
 
-                        // The selection runs inside the loop, so it stops at the first pair that
-                        // produced a ticket. Later pairs are not compared.
-                        returnTicket = nextFifo.OrderBy(x => x.PrintTime).Take(1).FirstOrDefault();
-                        if (returnTicket != null)
-                        {
-                            break;
-                        }
+                    // Every pair is compared before the oldest is chosen.
+                    returnTicket = nextFifo.OrderBy(x => x.PrintTime).Take(1).FirstOrDefault();
+                    if (returnTicket != null)
+                    {
+                        break;
                     }
 
                 }

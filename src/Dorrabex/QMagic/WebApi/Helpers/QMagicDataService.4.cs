@@ -69,7 +69,7 @@ namespace Dorrabex.QMagic.WebApi.Helpers
 
         /// <summary>
         /// Looks up the screen design assigned to the kiosk at this IP address. With no matching
-        /// kiosk, the returned design carries the placeholder name "404 Not Found".
+        /// kiosk or design, the returned design carries the placeholder name "404 Not Found".
         /// </summary>
         public Models.qmScreenDesign GetKioskScreenDesign(string IPAddress)
         {
@@ -81,9 +81,9 @@ namespace Dorrabex.QMagic.WebApi.Helpers
                 if (kiosk != null)
                 {
                     // A null ScreenDesignID becomes 0 here, so the design query then looks for ID
-                    // 0.
+                    // 0. A kiosk without a stored design gets the "404 Not Found" placeholder.
                     int designid = Convert.ToInt32(kiosk.ScreenDesignID);
-                    design = db.qmScreenDesign.Where(x => x.ScreenDesignID == designid).FirstOrDefault();
+                    design = db.qmScreenDesign.Where(x => x.ScreenDesignID == designid).FirstOrDefault() ?? new Models.qmScreenDesign { DesignName = "404 Not Found" };
                     screendesign.DesignName = design.DesignName;
                     screendesign.DesignSource = design.DesignSource;
                     screendesign.DesignType = design.DesignType;
@@ -263,7 +263,7 @@ namespace Dorrabex.QMagic.WebApi.Helpers
 
         /// <summary>
         /// Closes the open park entry of a ticket at a terminal by marking it called and setting
-        /// its end time to now.
+        /// its end time to now. Returns false when no entry is open.
         /// </summary>
         public bool CallFromPark(int _TicketID, int _TerminalID)
         {
@@ -274,6 +274,7 @@ namespace Dorrabex.QMagic.WebApi.Helpers
                 // been called; a null IsCalled counts the same as false.
                 Models.qmTicketHistory cancelCallFromPark = 
                     db.qmTicketHistory.Where(x => x.TicketID == _TicketID && x.TerminalID == _TerminalID && (x.IsCalled == null || x.IsCalled == false)).FirstOrDefault();
+                if (cancelCallFromPark == null) return false;
                 cancelCallFromPark.IsCalled = true;
                 cancelCallFromPark.ActionEndTime = DateTime.Now;
                 db.Entry(cancelCallFromPark).State = EntityState.Modified;
@@ -328,15 +329,16 @@ namespace Dorrabex.QMagic.WebApi.Helpers
         }
         public Models.qmTicket GetTicket(int TicketID)
         {
-            // An ID of 0 returns null without querying the database.
+            // An ID of 0 returns null without querying the database; an unknown ID returns an
+            // empty ticket.
             if (TicketID != 0)
             {
                 Models.qmTicket selectedTicket = new Models.qmTicket();
                 using (QMagicEntities db = new QMagicEntities())
                 {
-                    // Other IDs are expected to exist; the fields are read straight from the row
-                    // Find returns.
+                    // The fields are read straight from the row Find returns.
                     Models.qmTicket ticket = db.qmTicket.Find(TicketID);
+                    if (ticket == null) return selectedTicket;
                     selectedTicket.BranchID = ticket.BranchID;
                     selectedTicket.CalledTerminalID = ticket.CalledTerminalID;
                     selectedTicket.CallingTime = ticket.CallingTime;
@@ -365,7 +367,8 @@ namespace Dorrabex.QMagic.WebApi.Helpers
         }
 
         /// <summary>
-        /// Returns a detached copy of the first terminal connection with this connection ID.
+        /// Returns a detached copy of the first terminal connection with this connection ID, or an
+        /// empty connection when none has it.
         /// </summary>
         public Models.qmTerminalConnection GetOpenConnection(string ConnectionID)
         {
@@ -373,6 +376,7 @@ namespace Dorrabex.QMagic.WebApi.Helpers
             using (QMagicEntities db = new QMagicEntities())
             {
                 Models.qmTerminalConnection connection = db.qmTerminalConnection.Where(x => x.ConnectionID == ConnectionID).FirstOrDefault();
+                if (connection == null) return selectedConnection;
                 selectedConnection.ConnectionID = connection.ConnectionID;
                 selectedConnection.TerminalConnectionID = connection.TerminalConnectionID;
                 selectedConnection.TerminalID = connection.TerminalID;

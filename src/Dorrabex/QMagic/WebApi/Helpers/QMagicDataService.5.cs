@@ -63,7 +63,7 @@ namespace Dorrabex.QMagic.WebApi.Helpers
                 using (QMagicEntities db = new QMagicEntities())
                 {
                     qmTicket Ticket = db.qmTicket.Find(TicketID);
-
+                    if (Ticket == null) return false;
 
                     Ticket.EndTime = DateTime.Now;
 
@@ -108,7 +108,7 @@ namespace Dorrabex.QMagic.WebApi.Helpers
                     if (customer.DeviceToken != null || customer.DeviceToken2 != null) {
                         if (customer.DeviceToken != "" || customer.DeviceToken2 != "")
                         {
-                            if (customer.DeviceToken == null)
+                            if (string.IsNullOrEmpty(customer.DeviceToken))
                             {
                                 result = EndTicketMethod(ticket.TicketID, Convert.ToBoolean(Settings.MobileFeedbackOn), customer.DeviceToken2);
                             }

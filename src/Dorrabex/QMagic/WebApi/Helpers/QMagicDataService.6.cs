@@ -60,6 +60,7 @@ namespace Dorrabex.QMagic.WebApi.Helpers
                             {
                                 int appID = Convert.ToInt32(xElement.Element("argument").Value);
                                 var app = context.qmAppointment.Find(appID);
+                                if (app == null) continue;
                                 
                                 var now = DateTime.Now;
                                 var time1 = TimeSpan.Parse("00:00:59");
@@ -90,7 +91,7 @@ namespace Dorrabex.QMagic.WebApi.Helpers
                                         foreach (var item in tRequests)
                                         {
                                             var tick = context.qmTicket.Find(item.TicketID);
-                                            if (tick.BranchID == terminal.BranchID)
+                                            if (tick != null && tick.BranchID == terminal.BranchID)
                                                 ttList.Add(tick);
                                         }
 
@@ -107,7 +108,7 @@ namespace Dorrabex.QMagic.WebApi.Helpers
                                         foreach (var item in tRequests)
                                         {
                                             var tick = context.qmTicket.Find(item.TicketID);
-                                            if (tick.BranchID == terminal.BranchID)
+                                            if (tick != null && tick.BranchID == terminal.BranchID)
                                                 ttList.Add(tick);
                                         }
 
@@ -130,7 +131,7 @@ namespace Dorrabex.QMagic.WebApi.Helpers
                                         foreach (var qmTransferService in tRequests)
                                         {
                                             var tick = context.qmTicket.Find(qmTransferService.TicketID);
-                                            if (tick.BranchID == terminal.BranchID)
+                                            if (tick != null && tick.BranchID == terminal.BranchID)
                                             {
                                                 stList.Add(tick);
                                             }
@@ -232,8 +233,7 @@ namespace Dorrabex.QMagic.WebApi.Helpers
 
                         }
 
-                        // Find returns null for IDs with no row, and those nulls would otherwise
-                        // reach the copy loop below.
+                        // Nulls would otherwise reach the copy loop below.
                         hList.RemoveAll(item => item == null);
                         stList.RemoveAll(item => item == null);
                         ttList.RemoveAll(item => item == null);
@@ -242,7 +242,7 @@ namespace Dorrabex.QMagic.WebApi.Helpers
 
                         // Second pass: the XML is parsed again so lists are appended in the same
                         // line order as the rules. A type that appears twice appends its whole
-                        // list twice; Distinct below then drops repeated references.
+                        // list twice; the grouping below then drops repeated tickets.
                         foreach (XElement xElement in XElement.Parse(macro.XMLField).Elements("line"))
                         {
 
@@ -265,12 +265,15 @@ namespace Dorrabex.QMagic.WebApi.Helpers
                             else if (xElement.Attribute("type").Value == "Advance")
                             {
                                 int i = 0;
+                                int emptyRounds = 0;
                                 // Each round takes up to the remaining quota per service/segment
                                 // entry and removes those tickets from listt. The rounds continue
                                 // until listt is empty, which interleaves the entries in weighted
-                                // turns.
+                                // turns, or until a round at full quota takes nothing: the tickets
+                                // left then belong to another line or to an entry with no quota.
                                 while (listt.Count > 0)
                                 {
+                                    int left = listt.Count;
                                     foreach (XElement item in xElement.Elements("ad"))
                                     {
                                         int serviceID = Convert.ToInt32(item.Element("service").Value);
@@ -278,10 +281,9 @@ namespace Dorrabex.QMagic.WebApi.Helpers
                                         int callCount = Convert.ToInt32(item.Element("count").Value);
 
                                         // i grows with every entry processed across rounds, so
-                                        // once it exceeds the entry count the recent-call
-                                        // deduction is skipped and the full quota from the XML
-                                        // applies.
-                                        if (i <= xElement.Elements("ad").Count())
+                                        // after the first round the recent-call deduction is
+                                        // skipped and the full quota from the XML applies.
+                                        if (i < xElement.Elements("ad").Count())
                                         {
 
                                             // Unlike the first pass, recent calls are ordered by
@@ -311,14 +313,18 @@ namespace Dorrabex.QMagic.WebApi.Helpers
 
                                         i++;
                                     }
+                                    if (listt.Count == left && ++emptyRounds > 1)
+                                    {
+                                        break;
+                                    }
                                 }
                             }
                         }
                         transaction.Commit();
 
-                        // Distinct uses the ticket type's default equality, then caps the call
-                        // list at 200 tickets.
-                        list = list.Distinct().Take(200).ToList();
+                        // Each ticket keeps its first place, whichever context loaded it, then the
+                        // call list is capped at 200 tickets.
+                        list = list.GroupBy(x => x.TicketID).Select(x => x.First()).Take(200).ToList();
 
                         var result = new List<qmTicket>();
                         // Results are rebuilt as new qmTicket objects holding scalar fields only,
@@ -394,8 +400,8 @@ namespace Dorrabex.QMagic.WebApi.Helpers
         }
 
         /// <summary>
-        /// Returns a detached copy of the first terminal whose IPAddress equals IP exactly. Only
-        /// the listed scalar fields are copied.
+        /// Returns a detached copy of the first terminal whose IPAddress equals IP exactly, or an
+        /// empty terminal when none has it. Only the listed scalar fields are copied.
         /// </summary>
         public qmTerminal DeterminateTerminalByIP(string IP)
         {
@@ -403,6 +409,7 @@ namespace Dorrabex.QMagic.WebApi.Helpers
             using (QMagicEntities context = new QMagicEntities())
             {
                 var term = context.qmTerminal.Where(x => x.IPAddress == IP).FirstOrDefault();
+                if (term == null) return result;
 
                 result.AutoTransferTerminalID = term.AutoTransferTerminalID;
                 result.BranchID = term.BranchID;

@@ -114,6 +114,7 @@ namespace Dorrabex.QMagic.WebApi.Helpers
             {
                 qmUser usr = ctx.qmUser.Find(UserID);
                 qmUser newusr = new qmUser();
+                if (usr == null) return newusr;
                 newusr.CorporateNumber = usr.CorporateNumber;
                 newusr.CreatedUserID = usr.CreatedUserID;
                 newusr.CreationDate = usr.CreationDate;
@@ -133,6 +134,7 @@ namespace Dorrabex.QMagic.WebApi.Helpers
             using (var ctx = new QMagicEntities())
             {
                 qmUser User = ctx.qmUser.Find(NewUser.UserID);
+                if (User == null) return false;
                 User.FullName = NewUser.FullName;
                 User.CorporateNumber = NewUser.CorporateNumber;
                 User.Gender = NewUser.Gender;
@@ -151,6 +153,7 @@ namespace Dorrabex.QMagic.WebApi.Helpers
             using (var ctx = new QMagicEntities())
             {
                 qmUser User = ctx.qmUser.Find(UserID);
+                if (User == null) return false;
                 User.Password = NewPassword;
                 ctx.Entry(User).State = System.Data.Entity.EntityState.Modified;
                 int i = ctx.SaveChanges();

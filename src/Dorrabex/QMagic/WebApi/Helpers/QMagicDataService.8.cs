@@ -24,7 +24,9 @@ namespace Dorrabex.QMagic.WebApi.Helpers
             using (QMagicEntities entities = new QMagicEntities())
             {
                 qmCustomer customer = entities.qmCustomer.Where(x => x.UniqueID == UniqueID).FirstOrDefault();
+                if (customer == null) return ticket;
                 qmTicket app = entities.qmTicket.Where(x => x.CustomerID == customer.CustomerID).Where(x => x.AppointmentID == AppointmentID).OrderByDescending(x => x.TicketID).FirstOrDefault();
+                if (app == null) return ticket;
 
                 ticket = new qmTicket
                 {
@@ -104,6 +106,7 @@ namespace Dorrabex.QMagic.WebApi.Helpers
             using (QMagicEntities entities = new QMagicEntities())
             {
                 qmCustomer search = entities.qmCustomer.Find(CustomerID);
+                if (search == null) return result;
                 result = new qmCustomer
                 {
                     Address = search.Address,
@@ -287,7 +290,7 @@ namespace Dorrabex.QMagic.WebApi.Helpers
             TimeSpan completetimespan = new TimeSpan();
             using (QMagicEntities entities = new QMagicEntities())
             {
-                List<qmTicket> tickets = entities.qmTicket.Where(x => x.SegmentID == SegmentID).OrderByDescending(x => x.TicketID).Take(100).ToList();
+                List<qmTicket> tickets = entities.qmTicket.Where(x => x.SegmentID == SegmentID && x.CallingTime != null).OrderByDescending(x => x.TicketID).Take(100).ToList();
 
                 foreach (qmTicket item in tickets)
                 {
@@ -316,12 +319,12 @@ namespace Dorrabex.QMagic.WebApi.Helpers
                 }
 
                 qmSegment segment = entities.qmSegment.Find(SegmentID);
+                if (segment == null) return result;
                 segment.AvgWaitingTime = result;
                 entities.Entry(segment).State = EntityState.Modified;
                 entities.SaveChanges();
+                return result;
             }
-
-            return completetimespan;
         }
 
 #endregion

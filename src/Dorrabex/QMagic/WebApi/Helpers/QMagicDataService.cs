@@ -9,6 +9,8 @@ namespace Dorrabex.QMagic.WebApi.Helpers
 {
     public partial class QMagicDataService : IQMagicDataService
     {
+        private static readonly object TicketNumbering = new object();
+
         /// <summary>
         /// Returns the first IPv4 address of this host, skipping IPv6. It throws when none exists.
         /// </summary>
@@ -55,7 +57,8 @@ namespace Dorrabex.QMagic.WebApi.Helpers
         }
         /// <summary>
         /// The ticket is already saved by PrintNextTicket. This second save attaches it to a new
-        /// context as Modified to store CustomerID again. A PAUSE placeholder has no stored row.
+        /// context as Modified to store CustomerID again. A PAUSE placeholder has no stored row,
+        /// so it is returned unsaved.
         /// </summary>
         public qmTicket PrintMobileTicket(int ServiceID, int SegmentID, int BranchID, int CustomerID, int? ATRID)
         {
@@ -63,8 +66,11 @@ namespace Dorrabex.QMagic.WebApi.Helpers
             {
                 qmTicket newTicket = PrintNextTicket(ServiceID, SegmentID, BranchID, ATRID, CustomerID);
                 newTicket.CustomerID = CustomerID;
-                db.Entry(newTicket).State = System.Data.Entity.EntityState.Modified;
-                db.SaveChanges();
+                if (newTicket.TicketPrefix != "PAUSE")
+                {
+                    db.Entry(newTicket).State = System.Data.Entity.EntityState.Modified;
+                    db.SaveChanges();
+                }
                 return newTicket;
             }
         }
@@ -87,6 +93,8 @@ namespace Dorrabex.QMagic.WebApi.Helpers
                 // A null prefix is stored as a single space, never as null.
                 newTicket.TicketPrefix = Prefix == null ? " " : Prefix;
                 newTicket.NoShow = false;
+                newTicket.AutoTransferRuleID = ATRID;
+                newTicket.CustomerID = CustomerID;
                 db.qmTicket.Add(newTicket);
                 db.SaveChanges();
             }
@@ -95,134 +103,137 @@ namespace Dorrabex.QMagic.WebApi.Helpers
         }
         /// <summary>
         /// Issues and stores the next ticket number for a service, segment and branch. Numbering is
-        /// read in one context and the insert happens in a second one. Nothing here serialises two
-        /// concurrent callers, so both could read the same last ticket.
+        /// read in one context and the insert happens in a second one, under a lock so that two
+        /// concurrent callers cannot read the same last ticket.
         /// </summary>
         public qmTicket PrintNextTicket(int ServiceID, int SegmentID, int BranchID, int? ATRID, int? CustomerID)
         {
             qmTicket newTicket = new qmTicket();
             newTicket.IsPrinted = true;
             newTicket.CustomerID = CustomerID;
-            using (var db = new QMagicEntities())
+            lock (TicketNumbering)
             {
-                var service = db.qmService.Find(ServiceID);
-                var segment = db.qmSegment.Find(SegmentID);
-                var branch = db.qmBranch.Find(BranchID);
-                TimeSpan nowTime;
-                // The current time of day is built from hour, minute and second. If parsing fails,
-                // nowTime stays at zero, which is midnight.
-                TimeSpan.TryParse(DateTime.Now.Hour + ":" + DateTime.Now.Minute + ":" + DateTime.Now.Second, out nowTime);
-                // Outside a 24-hour service, a time strictly inside the pause window or outside
-                // working hours gets a placeholder ticket instead of a number. The placeholder is
-                // never stored. The comparisons are strict, so a request at exactly PauseStart or
-                // PauseEnd still gets a real number.
-                if ((nowTime > service.PauseStart && nowTime < service.PauseEnd || nowTime < service.WorkTimeStart || nowTime > service.WorkTimeFinish) && !service.Is24Hours)
+                using (var db = new QMagicEntities())
                 {
-                    // The PAUSE placeholder carries BranchID 1, number 0 and no SegmentID,
-                    // whatever was requested. Callers recognise it by the prefix "PAUSE".
-                    newTicket.BranchID = 1;
-                    newTicket.ServiceID = service.ServiceID;
-                    newTicket.TicketNumber = 0;
-                    newTicket.TicketPrefix = "PAUSE";
-                    newTicket.PrintTime = DateTime.Now;
-                }
-                else
-                {
-                    // The counter continues from the newest ticket of this service, segment and
-                    // branch, ordered by TicketID rather than PrintTime. Non-24-hour services only
-                    // look at today's tickets, so the first ticket of a new day starts over.
-                    // 24-hour services never restart by date.
-                    qmTicket forCounter;
-                    if (!service.Is24Hours)
+                    var service = db.qmService.Find(ServiceID);
+                    var segment = db.qmSegment.Find(SegmentID);
+                    var branch = db.qmBranch.Find(BranchID);
+                    TimeSpan nowTime;
+                    // The current time of day is built from hour, minute and second. If parsing fails,
+                    // nowTime stays at zero, which is midnight.
+                    TimeSpan.TryParse(DateTime.Now.Hour + ":" + DateTime.Now.Minute + ":" + DateTime.Now.Second, out nowTime);
+                    // Outside a 24-hour service, a time strictly inside the pause window or outside
+                    // working hours gets a placeholder ticket instead of a number. The placeholder is
+                    // never stored. The comparisons are strict, so a request at exactly PauseStart or
+                    // PauseEnd still gets a real number.
+                    if ((nowTime > service.PauseStart && nowTime < service.PauseEnd || nowTime < service.WorkTimeStart || nowTime > service.WorkTimeFinish) && !service.Is24Hours)
                     {
-                        forCounter = db.qmTicket.Where(x => x.ServiceID == service.ServiceID && x.BranchID == branch.BranchID && x.SegmentID == segment.SegmentID && x.PrintTime.Year == DateTime.Now.Year && x.PrintTime.Month == DateTime.Now.Month && x.PrintTime.Day == DateTime.Now.Day).OrderByDescending(y => y.TicketID).FirstOrDefault();
-                    }
-                    else
-                    {
-                        forCounter = db.qmTicket.Where(x => x.ServiceID == service.ServiceID && x.BranchID == branch.BranchID && x.SegmentID == segment.SegmentID).OrderByDescending(y => y.TicketID).FirstOrDefault();
-                    }
-                    if (forCounter != null)
-                    {
-                        if (!service.Is24Hours) {
-                            newTicket.BranchID = forCounter.BranchID;
-                            newTicket.ServiceID = service.ServiceID;
-                            TimeSpan currentPrintTime;
-                            TimeSpan.TryParse(forCounter.PrintTime.Hour + ":" + forCounter.PrintTime.Minute + ":" + forCounter.PrintTime.Second, out currentPrintTime);
-                            // Restart when a reset time has passed since the last ticket. For
-                            // example, with ResetTime 13:00, a last ticket printed at 12:50 and
-                            // now 13:05, the number goes back to TicketStartNumber. At 13:10 the
-                            // last ticket is already past 13:00, so counting continues.
-                            if (nowTime > service.ResetTime && currentPrintTime < service.ResetTime || nowTime > service.Reset2Time && currentPrintTime < service.Reset2Time)
-                                newTicket.TicketNumber = segment.TicketStartNumber;
-                            else if (forCounter.TicketNumber >= segment.TicketFinishNumber)
-                                newTicket.TicketNumber = segment.TicketStartNumber;
-                            else
-                                newTicket.TicketNumber = forCounter.TicketNumber + 1;
-                        }
-                        else
-                        {
-                            // A 24-hour service has no timed resets, so wrap-around is its only
-                            // restart.
-                            if (forCounter.TicketNumber >= segment.TicketFinishNumber)
-                                newTicket.TicketNumber = segment.TicketStartNumber;
-                            else
-                                newTicket.TicketNumber = forCounter.TicketNumber + 1;
-
-                        }
-                        // Later tickets keep the prefix of the previous ticket, so a prefix stored
-                        // on earlier tickets wins over the current configuration.
-                        if (forCounter.TicketPrefix != null)
-                        {
-                            newTicket.TicketPrefix = forCounter.TicketPrefix;
-                        }
-                        else
-                        {
-                            newTicket.TicketPrefix = service.ServicePrefix;
-                        }
-                        newTicket.PrintTime = DateTime.Now;
-
-                    }
-                    else
-                    {
-                        // First ticket for this combination today, or ever for a 24-hour service.
-                        // It starts at the segment's start number and takes the segment prefix,
-                        // falling back to the service prefix.
-                        newTicket.BranchID = BranchID;
+                        // The PAUSE placeholder carries BranchID 1, number 0 and no SegmentID,
+                        // whatever was requested. Callers recognise it by the prefix "PAUSE".
+                        newTicket.BranchID = 1;
                         newTicket.ServiceID = service.ServiceID;
-                        newTicket.SegmentID = segment.SegmentID;
-                        if (segment != null)
+                        newTicket.TicketNumber = 0;
+                        newTicket.TicketPrefix = "PAUSE";
+                        newTicket.PrintTime = DateTime.Now;
+                    }
+                    else
+                    {
+                        // The counter continues from the newest ticket of this service, segment and
+                        // branch, ordered by TicketID rather than PrintTime. Non-24-hour services only
+                        // look at today's tickets, so the first ticket of a new day starts over.
+                        // 24-hour services never restart by date.
+                        qmTicket forCounter;
+                        if (!service.Is24Hours)
                         {
-                            newTicket.SegmentID = segment.SegmentID;
-                        }
-                        newTicket.TicketNumber = segment.TicketStartNumber;
-                        if (segment.SegmentPrefix != null)
-                        {
-                            newTicket.TicketPrefix = segment.SegmentPrefix;
+                            forCounter = db.qmTicket.Where(x => x.ServiceID == service.ServiceID && x.BranchID == branch.BranchID && x.SegmentID == segment.SegmentID && x.PrintTime.Year == DateTime.Now.Year && x.PrintTime.Month == DateTime.Now.Month && x.PrintTime.Day == DateTime.Now.Day).OrderByDescending(y => y.TicketID).FirstOrDefault();
                         }
                         else
                         {
-                            newTicket.TicketPrefix = service.ServicePrefix;
+                            forCounter = db.qmTicket.Where(x => x.ServiceID == service.ServiceID && x.BranchID == branch.BranchID && x.SegmentID == segment.SegmentID).OrderByDescending(y => y.TicketID).FirstOrDefault();
                         }
-                        newTicket.PrintTime = DateTime.Now;
+                        if (forCounter != null)
+                        {
+                            if (!service.Is24Hours) {
+                                newTicket.BranchID = forCounter.BranchID;
+                                newTicket.ServiceID = service.ServiceID;
+                                TimeSpan currentPrintTime;
+                                TimeSpan.TryParse(forCounter.PrintTime.Hour + ":" + forCounter.PrintTime.Minute + ":" + forCounter.PrintTime.Second, out currentPrintTime);
+                                // Restart when a reset time has passed since the last ticket. For
+                                // example, with ResetTime 13:00, a last ticket printed at 12:50 and
+                                // now 13:05, the number goes back to TicketStartNumber. At 13:10 the
+                                // last ticket is already past 13:00, so counting continues.
+                                if (nowTime > service.ResetTime && currentPrintTime < service.ResetTime || nowTime > service.Reset2Time && currentPrintTime < service.Reset2Time)
+                                    newTicket.TicketNumber = segment.TicketStartNumber;
+                                else if (forCounter.TicketNumber >= segment.TicketFinishNumber)
+                                    newTicket.TicketNumber = segment.TicketStartNumber;
+                                else
+                                    newTicket.TicketNumber = forCounter.TicketNumber + 1;
+                            }
+                            else
+                            {
+                                // A 24-hour service has no timed resets, so wrap-around is its only
+                                // restart.
+                                if (forCounter.TicketNumber >= segment.TicketFinishNumber)
+                                    newTicket.TicketNumber = segment.TicketStartNumber;
+                                else
+                                    newTicket.TicketNumber = forCounter.TicketNumber + 1;
+
+                            }
+                            // Later tickets keep the prefix of the previous ticket, so a prefix stored
+                            // on earlier tickets wins over the current configuration.
+                            if (forCounter.TicketPrefix != null)
+                            {
+                                newTicket.TicketPrefix = forCounter.TicketPrefix;
+                            }
+                            else
+                            {
+                                newTicket.TicketPrefix = service.ServicePrefix;
+                            }
+                            newTicket.PrintTime = DateTime.Now;
+
+                        }
+                        else
+                        {
+                            // First ticket for this combination today, or ever for a 24-hour service.
+                            // It starts at the segment's start number and takes the segment prefix,
+                            // falling back to the service prefix.
+                            newTicket.BranchID = BranchID;
+                            newTicket.ServiceID = service.ServiceID;
+                            newTicket.SegmentID = segment.SegmentID;
+                            if (segment != null)
+                            {
+                                newTicket.SegmentID = segment.SegmentID;
+                            }
+                            newTicket.TicketNumber = segment.TicketStartNumber;
+                            if (segment.SegmentPrefix != null)
+                            {
+                                newTicket.TicketPrefix = segment.SegmentPrefix;
+                            }
+                            else
+                            {
+                                newTicket.TicketPrefix = service.ServicePrefix;
+                            }
+                            newTicket.PrintTime = DateTime.Now;
+                        }
                     }
                 }
-            }
 
-            using (var db = new QMagicEntities())
-            {
-                // This check on the prefix is the only thing that keeps the PAUSE placeholder out
-                // of the table. A real ticket whose prefix is literally "PAUSE" would also be
-                // skipped.
-                if (newTicket.TicketPrefix != "PAUSE")
+                using (var db = new QMagicEntities())
                 {
-                    // The requested IDs overwrite whatever the numbering branch set, so the stored
-                    // ticket always carries the caller's service, segment and branch.
-                    newTicket.SegmentID = SegmentID;
-                    newTicket.ServiceID = ServiceID;
-                    newTicket.BranchID = BranchID;
-                    newTicket.AutoTransferRuleID = ATRID;
-                    db.qmTicket.Add(newTicket);
-                    db.SaveChanges();
+                    // This check on the prefix is the only thing that keeps the PAUSE placeholder out
+                    // of the table. A real ticket whose prefix is literally "PAUSE" would also be
+                    // skipped.
+                    if (newTicket.TicketPrefix != "PAUSE")
+                    {
+                        // The requested IDs overwrite whatever the numbering branch set, so the stored
+                        // ticket always carries the caller's service, segment and branch.
+                        newTicket.SegmentID = SegmentID;
+                        newTicket.ServiceID = ServiceID;
+                        newTicket.BranchID = BranchID;
+                        newTicket.AutoTransferRuleID = ATRID;
+                        db.qmTicket.Add(newTicket);
+                        db.SaveChanges();
+                    }
                 }
             }
             return newTicket;
@@ -288,8 +299,10 @@ namespace Dorrabex.QMagic.WebApi.Helpers
             {
                 qmSegment segmentList = new qmSegment();
                 // Picks the first segment whose prefix matches and whose start-to-finish range
-                // includes the number. The bounds are inclusive.
+                // includes the number. The bounds are inclusive. With none, an empty segment is
+                // returned.
                 var seg = db.qmSegment.Where(x => x.SegmentPrefix == Prefix).Where(x => x.TicketStartNumber <= TicketNumber).Where(x => x.TicketFinishNumber >= TicketNumber).FirstOrDefault();
+                if (seg == null) return segmentList;
                 segmentList.SegmentID = seg.SegmentID;
                 segmentList.SegmentName = seg.SegmentName;
                 segmentList.SegmentPrefix = seg.SegmentPrefix;
@@ -345,9 +358,9 @@ namespace Dorrabex.QMagic.WebApi.Helpers
                 }
                 else
                 {
-                    // Without a segment prefix, tickets are matched by null prefix together with
-                    // the segment's number range.
-                    forCounter = db.qmTicket.Where(x => x.ServiceID == service.ServiceID).Where(k => k.BranchID == branch.BranchID).Where(z => z.TicketPrefix == segment.SegmentPrefix).Where(k => k.TicketNumber >= segment.TicketStartNumber).Where(t => t.TicketNumber <= segment.TicketFinishNumber).Where(t => t.PrintTime.Year == DateTime.Now.Year && t.PrintTime.Month == DateTime.Now.Month && t.PrintTime.Day == DateTime.Now.Day).Where(u => u.CallingTime == null).Where(x => x.AppointmentID == null).OrderByDescending(y => y.TicketID).ToList();
+                    // Without a segment prefix, tickets carry the service prefix and are matched by
+                    // it together with the segment's number range.
+                    forCounter = db.qmTicket.Where(x => x.ServiceID == service.ServiceID).Where(k => k.BranchID == branch.BranchID).Where(z => z.TicketPrefix == service.ServicePrefix).Where(k => k.TicketNumber >= segment.TicketStartNumber).Where(t => t.TicketNumber <= segment.TicketFinishNumber).Where(t => t.PrintTime.Year == DateTime.Now.Year && t.PrintTime.Month == DateTime.Now.Month && t.PrintTime.Day == DateTime.Now.Day).Where(u => u.CallingTime == null).Where(x => x.AppointmentID == null).OrderByDescending(y => y.TicketID).ToList();
                 }
 
                 // The result is one less than the number of matching tickets. With no waiting
