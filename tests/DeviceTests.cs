@@ -1,6 +1,7 @@
 using Dorrabex.QMagic.WebApi.Models;
 using System.Collections.Generic;
 using System.Linq;
+using System.Net;
 using System.Net.Http;
 using Xunit;
 
@@ -55,6 +56,7 @@ INSERT INTO qmCustomer (CustomerID, Name, UniqueID, HCID, Phone) VALUES (1, 'Ays
                 Assert.True(api.Get<bool>("OpenTerminalConnection?ConnectionID=c&UserID=1&TerminalID=2"));
                 Assert.Equal(new[] { "b", "c" }, api.Get<List<qmTerminalConnection>>("OnlineTerminalList").Select(c => c.ConnectionID));
                 Assert.Equal(1, api.Get<qmTerminalConnection>("GetOpenConnection?ConnectionID=b").TerminalID);
+                Assert.Null(api.Get<qmTerminalConnection>("GetOpenConnection?ConnectionID=none").ConnectionID);
                 Assert.True(api.Get<bool>("CloseTerminalConnection?ConnectionID=b"));
                 Assert.False(api.Get<bool>("CloseTerminalConnection?ConnectionID=b"));
                 Assert.Equal(new[] { "c" }, api.Get<List<qmTerminalConnection>>("OnlineTerminalList").Select(c => c.ConnectionID));
@@ -69,10 +71,12 @@ INSERT INTO qmCustomer (CustomerID, Name, UniqueID, HCID, Phone) VALUES (1, 'Ays
                 Assert.Equal("Desk 2", api.Get<qmTerminal>("GetTerminal?TerminalID=2").TerminalName);
                 Assert.Equal(0, api.Get<qmTerminal>("GetTerminal?TerminalID=9").TerminalID);
                 Assert.Equal(3, api.Get<qmTerminal>("DeterminateTerminalByIP?IP=192.0.2.103").TerminalID);
+                Assert.Equal(0, api.Get<qmTerminal>("DeterminateTerminalByIP?IP=192.0.2.199").TerminalID);
                 Assert.Equal(new[] { 1, 2 }, api.Get<List<qmTerminal>>("GetTerminalsOfBranch?BranchID=1").Select(t => t.TerminalID));
                 Assert.Equal(new[] { "IST", "ANK" }, api.Get<List<qmBranch>>("ListBranches").Select(b => b.BranchCode));
                 Assert.Equal("North", api.Get<qmBranch>("GetBranch?BranchID=2").BranchName);
                 Assert.Equal("red", api.Get<qmStatus>("GetStatus?StatusID=2").StatusColor);
+                Assert.Equal(HttpStatusCode.NotFound, api.Send(HttpMethod.Get, "GetStatus?StatusID=9").StatusCode);
             }
         }
 
@@ -111,6 +115,7 @@ INSERT INTO qmCustomer (CustomerID, Name, UniqueID, HCID, Phone) VALUES (1, 'Ays
             {
                 Assert.Equal("/kiosk.xml", api.Get<qmScreenDesign>("GetKioskScreenDesign?IPAddress=192.0.2.50").DesignSource);
                 Assert.Equal("404 Not Found", api.Get<qmScreenDesign>("GetKioskScreenDesign?IPAddress=10.9.9.9").DesignName);
+                Assert.Equal("404 Not Found", api.Get<qmScreenDesign>("GetKioskScreenDesign?IPAddress=192.0.2.51").DesignName);
                 Assert.Equal("Kiosk", api.Get<qmScreenDesign>("GetKioskScreenById?ScreenID=1").DesignName);
             }
         }

@@ -2,6 +2,7 @@ using Dorrabex.QMagic.WebApi.Models;
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net.Sockets;
 using System.Threading;
 using Xunit;
@@ -67,17 +68,21 @@ namespace Dorrabex.QMagic.WebApi.Tests
         {
             using (var api = new TestApi())
             {
-                api.Sql(@"INSERT INTO qmCustomer (CustomerID, Name, DeviceToken, DeviceToken2) VALUES (1, 'Ayse', 'token-1', NULL), (2, 'Mehmet', NULL, NULL);
+                api.Sql(@"INSERT INTO qmCustomer (CustomerID, Name, DeviceToken, DeviceToken2) VALUES (1, 'Ayse', 'token-1', NULL), (2, 'Mehmet', NULL, NULL), (3, 'Elif', '', 'token-2');
                           INSERT INTO qmTicket (TicketID, BranchID, ServiceID, TicketNumber, PrintTime, CallingTime, CalledTerminalID, CustomerID) VALUES
-                          (1, 1, 1, 1, @p0, @p0, 1, 1), (2, 1, 1, 2, @p0, @p0, 1, 2), (3, 1, 1, 3, @p0, @p0, 1, 1)", DateTime.Now);
+                          (1, 1, 1, 1, @p0, @p0, 1, 1), (2, 1, 1, 2, @p0, @p0, 1, 2), (3, 1, 1, 3, @p0, @p0, 1, 1), (4, 1, 1, 4, @p0, @p0, 1, 3)", DateTime.Now);
                 Assert.True(api.Post<bool>("SaveMobileConfig?ServerKey=key-1&SenderID=4711&Title=Thanks&Content=Please%20rate%20us"));
                 Assert.True(api.Put<bool>("EndTicket?TicketID=3&MobileTicketingEnabled=true&DeviceToken="));
                 api.Sql("UPDATE qmConfig SET MobileFeedbackOn = 1");
                 Assert.True(api.Put<bool>("EndTicket?TicketID=1&MobileTicketingEnabled=true&DeviceToken="));
                 Assert.True(api.Put<bool>("EndTicket?TicketID=2&MobileTicketingEnabled=true&DeviceToken="));
-                Assert.Equal("3", api.Scalar("SELECT COUNT(*) FROM qmTicket WHERE EndTime IS NOT NULL"));
-                var push = Assert.Single(services.Messages(), m => m.Contains("\"push\""));
-                Assert.Contains("\"to\": \"token-1\", \"key\": \"key-1\", \"sender\": \"id=4711\", \"title\": \"Thanks\", \"body\": \"Please rate us\"", push);
+                Assert.True(api.Put<bool>("EndTicket?TicketID=4&MobileTicketingEnabled=true&DeviceToken="));
+                Assert.False(api.Put<bool>("EndTicket?TicketID=99&MobileTicketingEnabled=true&DeviceToken="));
+                Assert.Equal("4", api.Scalar("SELECT COUNT(*) FROM qmTicket WHERE EndTime IS NOT NULL"));
+                var pushes = services.Messages().Where(m => m.Contains("\"push\"")).ToArray();
+                Assert.Equal(2, pushes.Length);
+                Assert.Contains("\"to\": \"token-1\", \"key\": \"key-1\", \"sender\": \"id=4711\", \"title\": \"Thanks\", \"body\": \"Please rate us\"", pushes[0]);
+                Assert.Contains("\"to\": \"token-2\"", pushes[1]);
             }
         }
     }

@@ -1,7 +1,11 @@
+using Dorrabex.QMagic.WebApi.Helpers;
 using Dorrabex.QMagic.WebApi.Models;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace Dorrabex.QMagic.WebApi.Tests
@@ -50,9 +54,13 @@ INSERT INTO qmAppointment (AppointmentID, CheckInTime) VALUES (1, 30);";
                 Assert.Equal("7", api.Scalar("SELECT AutoTransferRuleID FROM qmTicket WHERE TicketID = @p0 AND CustomerID = 1", second.TicketID));
                 Assert.Equal("A", Print(api, 1, 2).TicketPrefix);
                 Assert.Equal(1, api.Get<int>("GetWaitingQueue?ServiceID=1&SegmentID=1&BranchID=1"));
+                Assert.Equal(0, api.Get<int>("GetWaitingQueue?ServiceID=1&SegmentID=2&BranchID=1"));
                 Assert.Equal("0/2", api.Get<string>("GetServiceLoad?ServiceID=1&SegmentID=1"));
                 Assert.Equal("Accounts", api.Get<string>("GetServiceName?ServiceID=1"));
                 Assert.Equal("Service not found.", api.Get<string>("GetServiceName?ServiceID=9"));
+                // Kiosks printing at the same moment get different numbers.
+                var together = Enumerable.Range(0, 6).Select(_ => Task.Run(() => Print(api, 1, 1).TicketNumber)).ToArray();
+                Assert.Equal(6, Task.WhenAll(together).Result.Distinct().Count());
             }
         }
 
@@ -72,8 +80,8 @@ INSERT INTO qmAppointment (AppointmentID, CheckInTime) VALUES (1, 30);";
         {
             using (var api = Start())
             {
-                var ticket = api.Post<qmTicket>("PrintDedicatedTicket?serviceId=1&segmentId=1&branchId=1&ticketPrefix=R&ticketNumber=77");
-                Assert.Equal("77", api.Scalar("SELECT TicketNumber FROM qmTicket WHERE TicketID = @p0 AND TicketPrefix = 'R'", ticket.TicketID));
+                var ticket = api.Post<qmTicket>("PrintDedicatedTicket?serviceId=1&segmentId=1&branchId=1&atrId=7&customerID=1&ticketPrefix=R&ticketNumber=77");
+                Assert.Equal("77|1|7", api.Scalar("SELECT TicketNumber || '|' || CustomerID || '|' || AutoTransferRuleID FROM qmTicket WHERE TicketID = @p0 AND TicketPrefix = 'R'", ticket.TicketID));
                 Assert.Equal(" ", api.Post<qmTicket>("PrintDedicatedTicket?serviceId=1&segmentId=2&branchId=1&atrId=&customerID=&ticketPrefix=&ticketNumber=501").TicketPrefix);
                 Assert.Equal(1, api.Get<qmSegment>("DedicateSegment?Prefix=R&TicketNumber=77").SegmentID);
                 Assert.Equal(3, api.Get<qmSegment>("DedicateSegment?Prefix=C&TicketNumber=3").SegmentID);
@@ -136,6 +144,66 @@ INSERT INTO qmAppointment (AppointmentID, CheckInTime) VALUES (1, 30);";
         }
 
         [Fact]
+        public void MacroListsEachWaitingTicketOnceAndEndsWithEveryLine()
+        {
+            using (var api = Start())
+            {
+                api.Sql(@"INSERT INTO qmMacro (MacroID, MacroName, XMLField) VALUES (3, 'Mixed', '<macro><line type=""FIFO""><fifo><service>1</service><segment>1</segment></fifo></line><line type=""Advance""><ad><service>1</service><segment>1</segment><count>1</count></ad></line><line type=""Advance""><ad><service>2</service><segment>3</segment><count>1</count></ad></line></macro>');
+                          INSERT INTO qmTerminal (TerminalID, BranchID, TerminalName, MacroID) VALUES (4, 1, 'Desk 4', 3)");
+                var r = new[] { Print(api, 1, 1), Print(api, 1, 1) };
+                var c = Print(api, 2, 3);
+                var order = Task.Run(() => api.Get<List<qmTicket>>("ServiceMacroNextTicket?TerminalID=4&MacroID="));
+                Assert.True(order.Wait(TimeSpan.FromSeconds(30)), "no call order within 30 s");
+                Assert.Equal(new[] { r[0].TicketID, r[1].TicketID, c.TicketID }, Ids(order.Result));
+            }
+        }
+
+        [Fact]
+        public void DataServiceCallTakesTheFirstMacroLineThatYieldsATicket()
+        {
+            using (var api = Start())
+            {
+                // Transfers for desk 2, a deleted appointment, appointment 1, an empty FIFO, then Advance.
+                api.Sql(@"INSERT INTO qmMacro (MacroID, MacroName, XMLField) VALUES (4, 'Walk', '<macro><line type=""TT""><argument>2</argument></line><line type=""APPOINTMENT""><argument>7</argument></line><line type=""APPOINTMENT""><argument>1</argument></line><line type=""FIFO""><fifo><service>1</service><segment>2</segment></fifo></line><line type=""Advance""><ad><service>1</service><segment>1</segment><count>1</count></ad><ad><service>2</service><segment>3</segment><count>1</count></ad></line></macro>');
+                          INSERT INTO qmTerminal (TerminalID, BranchID, TerminalName, MacroID) VALUES (4, 1, 'Desk 4', 4);
+                          INSERT INTO qmTransfer (TicketID, TerminalID, TransferTerminalID) VALUES (99, 1, 2);
+                          INSERT INTO qmTicket (TicketID, BranchID, ServiceID, SegmentID, TicketPrefix, TicketNumber, PrintTime, CallingTime, CalledTerminalID, AppointmentID, IsPrinted) VALUES
+                          (1, 1, 2, 3, 'C', 1, @p0, NULL, NULL, 1, 1), (2, 1, 1, 1, NULL, 1, @p1, @p1, 1, NULL, NULL),
+                          (3, 1, 1, 1, 'R', 2, @p0, NULL, NULL, NULL, NULL), (4, 1, 2, 3, 'C', 2, @p1, NULL, NULL, NULL, NULL)",
+                        DateTime.Now.AddSeconds(-10), DateTime.Now.AddMinutes(-5));
+                var service = new QMagicDataService();
+                Assert.Equal(1, service.CallNextTicket(4, 1).TicketID);
+                Assert.Equal("True", api.Scalar("SELECT TransferCalled FROM qmTransfer"));
+                // The last two calls (ticket 2 by its number range, ticket 1) use up both quotas,
+                // so the oldest waiting ticket of any pair comes next.
+                Assert.Equal(4, service.CallNextTicket(4, 1).TicketID);
+            }
+        }
+
+        [Fact]
+        public void DataServiceCallClosesTheTransferredTicketItServed()
+        {
+            using (var api = Start())
+            {
+                api.Sql(@"INSERT INTO qmTicket (TicketID, BranchID, ServiceID, SegmentID, TicketPrefix, TicketNumber, PrintTime, CallingTime, CalledTerminalID, EndTime) VALUES
+                          (1, 1, 1, 1, 'R', 1, @p0, @p0, 1, @p0), (2, 1, 1, 1, 'R', 2, @p0, @p0, 2, NULL);
+                          INSERT INTO qmTransfer (TicketID, TerminalID, TransferTerminalID) VALUES (2, 2, 1)", DateTime.Now.AddMinutes(-5));
+                var culture = Thread.CurrentThread.CurrentCulture;
+                Thread.CurrentThread.CurrentCulture = new CultureInfo("en-US");
+                try
+                {
+                    Assert.Equal(2, new QMagicDataService().CallNextTicket(1, 1).TicketID);
+                }
+                finally
+                {
+                    Thread.CurrentThread.CurrentCulture = culture;
+                }
+                Assert.Equal(9999, new QMagicDataService().CallNextTicket(1, 1).TicketNumber);
+                Assert.NotEqual("", api.Scalar("SELECT EndTime FROM qmTicket WHERE TicketID = 2"));
+            }
+        }
+
+        [Fact]
         public void ManualCallStampsTheChosenTicket()
         {
             using (var api = Start())
@@ -163,6 +231,11 @@ INSERT INTO qmAppointment (AppointmentID, CheckInTime) VALUES (1, 30);";
                 Assert.Empty(api.Get<List<qmTicket>>("GetParkedTicketList?TerminalID=2"));
                 Assert.True(api.Put<bool>($"CallFromPark?TicketID={ticket.TicketID}&TerminalID=1"));
                 Assert.Empty(api.Get<List<qmTicket>>("GetParkedTicketList?TerminalID=1"));
+                Assert.False(api.Put<bool>($"CallFromPark?TicketID={ticket.TicketID}&TerminalID=1"));
+                // Parked, recalled, then parked again: the last park still lists it.
+                api.Sql("INSERT INTO qmTicketHistory (TicketID, TerminalID, TakedAction, ActionTime) VALUES (@p0, 2, 'Park', @p1), (@p0, 2, 'Called From Park', @p2), (@p0, 2, 'Park', @p3)",
+                        ticket.TicketID, DateTime.Now.AddSeconds(-30), DateTime.Now.AddSeconds(-20), DateTime.Now.AddSeconds(-10));
+                Assert.Equal(new[] { ticket.TicketID }, Ids(api.Get<List<qmTicket>>("MyParkedTickets?TerminalID=2")));
             }
         }
 
@@ -192,10 +265,13 @@ INSERT INTO qmAppointment (AppointmentID, CheckInTime) VALUES (1, 30);";
                 Assert.Equal(moved.TicketID, CallNext(api, 2).TicketID);
                 var waiting = Print(api, 1, 1);
                 Assert.Equal(new[] { 1 }, api.Get<List<qmSegment>>("GetServiceTransferList?TransferRuleGroupID=1").Select(s => s.SegmentID));
-                Assert.True(api.Post<bool>($"TransferToService?TicketID={moved.TicketID}&TerminalID=2&SegmentID=1"));
+                // An earlier transfer to a terminal, already called, does not hold the service transfer back.
+                Assert.True(api.Post<bool>($"TransferToTerminal?TicketID={moved.TicketID}&TerminalID=2&TransferTerminalID=1"));
                 Assert.Equal(moved.TicketID, CallNext(api, 1).TicketID);
-                Assert.Equal("1", api.Scalar("SELECT CalledTerminalID FROM qmTransferService WHERE TicketID = @p0 AND TransferCalled = 1", moved.TicketID));
-                Assert.Equal(waiting.TicketID, CallNext(api, 1).TicketID);
+                Assert.True(api.Post<bool>($"TransferToService?TicketID={moved.TicketID}&TerminalID=1&SegmentID=1"));
+                Assert.Equal(moved.TicketID, CallNext(api, 2).TicketID);
+                Assert.Equal("2", api.Scalar("SELECT CalledTerminalID FROM qmTransferService WHERE TicketID = @p0 AND TransferCalled = 1", moved.TicketID));
+                Assert.Equal(waiting.TicketID, CallNext(api, 2).TicketID);
             }
         }
 
@@ -234,8 +310,8 @@ INSERT INTO qmAppointment (AppointmentID, CheckInTime) VALUES (1, 30);";
             using (var api = Start())
             {
                 api.Sql(@"INSERT INTO qmTicket (BranchID, ServiceID, SegmentID, TicketPrefix, TicketNumber, PrintTime, CallingTime) VALUES
-                          (1, 1, 1, 'R', 1, '2026-01-05 10:00:00', '2026-01-05 10:02:00'), (1, 1, 1, 'R', 2, '2026-01-05 10:00:00', '2026-01-05 10:06:00')");
-                Assert.Equal(TimeSpan.FromMinutes(8), api.Get<TimeSpan>("CalculateWaitingTimes?SegmentID=1"));
+                          (1, 1, 1, 'R', 1, '2026-01-05 10:00:00', '2026-01-05 10:02:00'), (1, 1, 1, 'R', 2, '2026-01-05 10:00:00', '2026-01-05 10:06:00'), (1, 1, 1, 'R', 3, '2026-01-05 10:00:00', NULL)");
+                Assert.Equal(TimeSpan.FromMinutes(4), api.Get<TimeSpan>("CalculateWaitingTimes?SegmentID=1"));
                 Assert.Equal("00:04:00", api.Scalar("SELECT substr(AvgWaitingTime, 1, 8) FROM qmSegment WHERE SegmentID = 1"));
             }
         }
@@ -290,6 +366,7 @@ INSERT INTO qmAppointment (AppointmentID, CheckInTime) VALUES (1, 30);";
             {
                 api.Sql("UPDATE qmService SET PauseStart = '00:00:00', PauseEnd = '23:59:59'");
                 Assert.Equal("PAUSE", Print(api, 1, 1).TicketPrefix);
+                Assert.Equal("PAUSE", api.Post<qmTicket>("PrintMobileTicket?ServiceID=1&SegmentID=1&BranchID=1&CustomerID=1&ATRID=").TicketPrefix);
                 Assert.Equal("C", Print(api, 2, 3).TicketPrefix);
                 api.Sql("UPDATE qmService SET PauseStart = NULL, PauseEnd = NULL, WorkTimeStart = '23:59:59', WorkTimeFinish = '23:59:59'");
                 var closed = Print(api, 1, 1);
