@@ -142,48 +142,48 @@ namespace Dorrabex.QMagic.WebApi.Helpers
                         // branch, ordered by TicketID rather than PrintTime. Non-24-hour services only
                         // look at today's tickets, so the first ticket of a new day starts over.
                         // 24-hour services never restart by date.
-                        qmTicket forCounter;
+                        qmTicket lastTicket;
                         if (!service.Is24Hours)
                         {
-                            forCounter = db.qmTicket.Where(x => x.ServiceID == service.ServiceID && x.BranchID == branch.BranchID && x.SegmentID == segment.SegmentID && x.PrintTime.Year == DateTime.Now.Year && x.PrintTime.Month == DateTime.Now.Month && x.PrintTime.Day == DateTime.Now.Day).OrderByDescending(y => y.TicketID).FirstOrDefault();
+                            lastTicket = db.qmTicket.Where(x => x.ServiceID == service.ServiceID && x.BranchID == branch.BranchID && x.SegmentID == segment.SegmentID && x.PrintTime.Year == DateTime.Now.Year && x.PrintTime.Month == DateTime.Now.Month && x.PrintTime.Day == DateTime.Now.Day).OrderByDescending(y => y.TicketID).FirstOrDefault();
                         }
                         else
                         {
-                            forCounter = db.qmTicket.Where(x => x.ServiceID == service.ServiceID && x.BranchID == branch.BranchID && x.SegmentID == segment.SegmentID).OrderByDescending(y => y.TicketID).FirstOrDefault();
+                            lastTicket = db.qmTicket.Where(x => x.ServiceID == service.ServiceID && x.BranchID == branch.BranchID && x.SegmentID == segment.SegmentID).OrderByDescending(y => y.TicketID).FirstOrDefault();
                         }
-                        if (forCounter != null)
+                        if (lastTicket != null)
                         {
                             if (!service.Is24Hours) {
-                                newTicket.BranchID = forCounter.BranchID;
+                                newTicket.BranchID = lastTicket.BranchID;
                                 newTicket.ServiceID = service.ServiceID;
                                 TimeSpan currentPrintTime;
-                                TimeSpan.TryParse(forCounter.PrintTime.Hour + ":" + forCounter.PrintTime.Minute + ":" + forCounter.PrintTime.Second, out currentPrintTime);
+                                TimeSpan.TryParse(lastTicket.PrintTime.Hour + ":" + lastTicket.PrintTime.Minute + ":" + lastTicket.PrintTime.Second, out currentPrintTime);
                                 // Restart when a reset time has passed since the last ticket. For
                                 // example, with ResetTime 13:00, a last ticket printed at 12:50 and
                                 // now 13:05, the number goes back to TicketStartNumber. At 13:10 the
                                 // last ticket is already past 13:00, so counting continues.
                                 if (nowTime > service.ResetTime && currentPrintTime < service.ResetTime || nowTime > service.Reset2Time && currentPrintTime < service.Reset2Time)
                                     newTicket.TicketNumber = segment.TicketStartNumber;
-                                else if (forCounter.TicketNumber >= segment.TicketFinishNumber)
+                                else if (lastTicket.TicketNumber >= segment.TicketFinishNumber)
                                     newTicket.TicketNumber = segment.TicketStartNumber;
                                 else
-                                    newTicket.TicketNumber = forCounter.TicketNumber + 1;
+                                    newTicket.TicketNumber = lastTicket.TicketNumber + 1;
                             }
                             else
                             {
                                 // A 24-hour service has no timed resets, so wrap-around is its only
                                 // restart.
-                                if (forCounter.TicketNumber >= segment.TicketFinishNumber)
+                                if (lastTicket.TicketNumber >= segment.TicketFinishNumber)
                                     newTicket.TicketNumber = segment.TicketStartNumber;
                                 else
-                                    newTicket.TicketNumber = forCounter.TicketNumber + 1;
+                                    newTicket.TicketNumber = lastTicket.TicketNumber + 1;
 
                             }
                             // Later tickets keep the prefix of the previous ticket, so a prefix stored
                             // on earlier tickets wins over the current configuration.
-                            if (forCounter.TicketPrefix != null)
+                            if (lastTicket.TicketPrefix != null)
                             {
-                                newTicket.TicketPrefix = forCounter.TicketPrefix;
+                                newTicket.TicketPrefix = lastTicket.TicketPrefix;
                             }
                             else
                             {
@@ -200,10 +200,6 @@ namespace Dorrabex.QMagic.WebApi.Helpers
                             newTicket.BranchID = BranchID;
                             newTicket.ServiceID = service.ServiceID;
                             newTicket.SegmentID = segment.SegmentID;
-                            if (segment != null)
-                            {
-                                newTicket.SegmentID = segment.SegmentID;
-                            }
                             newTicket.TicketNumber = segment.TicketStartNumber;
                             if (segment.SegmentPrefix != null)
                             {
@@ -241,16 +237,16 @@ namespace Dorrabex.QMagic.WebApi.Helpers
         public List<qmService> GetAllServices()
         {
             List<qmService> serviceList = new List<qmService>();
-            List<qmService> Services = new List<qmService>();
+            List<qmService> services;
             using (var db = new QMagicEntities())
             {
                 // Lazy loading is turned off, and the scalar fields are copied into new objects,
                 // so the returned list carries no navigation properties or context references.
                 db.Configuration.LazyLoadingEnabled = false;
-                Services = db.qmService.ToList();
+                services = db.qmService.ToList();
             }
 
-            foreach (var item in Services)
+            foreach (var item in services)
             {
                 // Only the listed fields are copied. Other columns, such as Is24Hours and the
                 // pause times, stay at their defaults.
@@ -262,14 +258,14 @@ namespace Dorrabex.QMagic.WebApi.Helpers
         public List<qmSegment> GetAllSegments()
         {
             List<qmSegment> segmentList = new List<qmSegment>();
-            List<qmSegment> Segments = new List<qmSegment>();
+            List<qmSegment> segments;
             using (var db = new QMagicEntities())
             {
                 db.Configuration.LazyLoadingEnabled = false;
-                Segments = db.qmSegment.ToList();
+                segments = db.qmSegment.ToList();
             }
 
-            foreach (var item in Segments)
+            foreach (var item in segments)
             {
                 segmentList.Add(new qmSegment() { SegmentID = item.SegmentID, SegmentName = item.SegmentName, SegmentPrefix = item.SegmentPrefix, SegmentPriority = item.SegmentPriority, TicketFinishNumber = item.TicketFinishNumber, TicketStartNumber = item.TicketStartNumber, ServiceID = item.ServiceID });
             }
@@ -279,17 +275,17 @@ namespace Dorrabex.QMagic.WebApi.Helpers
         {
             using (var db = new QMagicEntities())
             {
-                qmSegment segmentList = new qmSegment();
+                qmSegment result = new qmSegment();
 
                 var seg = db.qmSegment.Find(SegmentID);
-                segmentList.SegmentID = seg.SegmentID;
-                segmentList.SegmentName = seg.SegmentName;
-                segmentList.SegmentPrefix = seg.SegmentPrefix;
-                segmentList.SegmentPriority = seg.SegmentPriority;
-                segmentList.ServiceID = seg.ServiceID;
-                segmentList.TicketFinishNumber = seg.TicketFinishNumber;
-                segmentList.TicketStartNumber = seg.TicketStartNumber;
-                return segmentList;
+                result.SegmentID = seg.SegmentID;
+                result.SegmentName = seg.SegmentName;
+                result.SegmentPrefix = seg.SegmentPrefix;
+                result.SegmentPriority = seg.SegmentPriority;
+                result.ServiceID = seg.ServiceID;
+                result.TicketFinishNumber = seg.TicketFinishNumber;
+                result.TicketStartNumber = seg.TicketStartNumber;
+                return result;
             }
 
         }
@@ -297,20 +293,20 @@ namespace Dorrabex.QMagic.WebApi.Helpers
         {
             using (var db = new QMagicEntities())
             {
-                qmSegment segmentList = new qmSegment();
+                qmSegment result = new qmSegment();
                 // Picks the first segment whose prefix matches and whose start-to-finish range
                 // includes the number. The bounds are inclusive. With none, an empty segment is
                 // returned.
                 var seg = db.qmSegment.Where(x => x.SegmentPrefix == Prefix).Where(x => x.TicketStartNumber <= TicketNumber).Where(x => x.TicketFinishNumber >= TicketNumber).FirstOrDefault();
-                if (seg == null) return segmentList;
-                segmentList.SegmentID = seg.SegmentID;
-                segmentList.SegmentName = seg.SegmentName;
-                segmentList.SegmentPrefix = seg.SegmentPrefix;
-                segmentList.SegmentPriority = seg.SegmentPriority;
-                segmentList.ServiceID = seg.ServiceID;
-                segmentList.TicketFinishNumber = seg.TicketFinishNumber;
-                segmentList.TicketStartNumber = seg.TicketStartNumber;
-                return segmentList;
+                if (seg == null) return result;
+                result.SegmentID = seg.SegmentID;
+                result.SegmentName = seg.SegmentName;
+                result.SegmentPrefix = seg.SegmentPrefix;
+                result.SegmentPriority = seg.SegmentPriority;
+                result.ServiceID = seg.ServiceID;
+                result.TicketFinishNumber = seg.TicketFinishNumber;
+                result.TicketStartNumber = seg.TicketStartNumber;
+                return result;
             }
 
         }
@@ -347,25 +343,25 @@ namespace Dorrabex.QMagic.WebApi.Helpers
                 var service = db.qmService.Find(ServiceID);
                 var segment = db.qmSegment.Find(SegmentID);
                 var branch = db.qmBranch.Find(BranchID);
-                List<qmTicket> forCounter = new List<qmTicket>();
+                List<qmTicket> waitingTickets = new List<qmTicket>();
 
                 // Only today's tickets for this service and branch count, and only those not yet
                 // called and not tied to an appointment. With a segment prefix, tickets are
                 // matched by prefix alone.
                 if (segment.SegmentPrefix != null)
                 {
-                    forCounter = db.qmTicket.Where(x => x.ServiceID == service.ServiceID).Where(k => k.BranchID == branch.BranchID).Where(z => z.TicketPrefix == segment.SegmentPrefix).Where(t => t.PrintTime.Year == DateTime.Now.Year && t.PrintTime.Month == DateTime.Now.Month && t.PrintTime.Day == DateTime.Now.Day).Where(u => u.CallingTime == null).Where(x => x.AppointmentID == null).OrderByDescending(y => y.TicketID).ToList();
+                    waitingTickets = db.qmTicket.Where(x => x.ServiceID == service.ServiceID).Where(k => k.BranchID == branch.BranchID).Where(z => z.TicketPrefix == segment.SegmentPrefix).Where(t => t.PrintTime.Year == DateTime.Now.Year && t.PrintTime.Month == DateTime.Now.Month && t.PrintTime.Day == DateTime.Now.Day).Where(u => u.CallingTime == null).Where(x => x.AppointmentID == null).OrderByDescending(y => y.TicketID).ToList();
                 }
                 else
                 {
                     // Without a segment prefix, tickets carry the service prefix and are matched by
                     // it together with the segment's number range.
-                    forCounter = db.qmTicket.Where(x => x.ServiceID == service.ServiceID).Where(k => k.BranchID == branch.BranchID).Where(z => z.TicketPrefix == service.ServicePrefix).Where(k => k.TicketNumber >= segment.TicketStartNumber).Where(t => t.TicketNumber <= segment.TicketFinishNumber).Where(t => t.PrintTime.Year == DateTime.Now.Year && t.PrintTime.Month == DateTime.Now.Month && t.PrintTime.Day == DateTime.Now.Day).Where(u => u.CallingTime == null).Where(x => x.AppointmentID == null).OrderByDescending(y => y.TicketID).ToList();
+                    waitingTickets = db.qmTicket.Where(x => x.ServiceID == service.ServiceID).Where(k => k.BranchID == branch.BranchID).Where(z => z.TicketPrefix == service.ServicePrefix).Where(k => k.TicketNumber >= segment.TicketStartNumber).Where(t => t.TicketNumber <= segment.TicketFinishNumber).Where(t => t.PrintTime.Year == DateTime.Now.Year && t.PrintTime.Month == DateTime.Now.Month && t.PrintTime.Day == DateTime.Now.Day).Where(u => u.CallingTime == null).Where(x => x.AppointmentID == null).OrderByDescending(y => y.TicketID).ToList();
                 }
 
                 // The result is one less than the number of matching tickets. With no waiting
                 // tickets it returns -1, and with three it returns 2.
-                return forCounter.Count() - 1;
+                return waitingTickets.Count() - 1;
             }
         }
         public bool ParkTicket(int _TicketID, int _TerminalID)
@@ -397,27 +393,21 @@ namespace Dorrabex.QMagic.WebApi.Helpers
             int result = 0;
             using (var db = new QMagicEntities())
             {
-                var TransferTerminal = db.qmTerminal.Find(_TerminalID);
-                var TicketSeg = db.qmTicket.Find(_TicketID);
-                qmTicket ticket = db.qmTicket.Find(TicketSeg.TicketID);
-                TimeSpan firstcall;
-                // The ticket must already have been called, since CallingTime.Value is read.
-                TimeSpan.TryParse(TicketSeg.CallingTime.Value.ToShortTimeString(), out firstcall);
-                TimeSpan second;
-                TimeSpan.TryParse(DateTime.Now.ToShortTimeString(), out second);
+                var ticket = db.qmTicket.Find(_TicketID);
                 qmTransfer transfer = new qmTransfer();
-                transfer.TicketID = TicketSeg.TicketID;
+                transfer.TicketID = ticket.TicketID;
                 transfer.TerminalID = _TerminalID;
                 transfer.TransferTerminalID = _TransferTerminalID;
-                transfer.FirstCallTime = TicketSeg.CallingTime.Value.TimeOfDay;
+                // The ticket must already have been called, since CallingTime.Value is read.
+                transfer.FirstCallTime = ticket.CallingTime.Value.TimeOfDay;
                 transfer.TransferTime = DateTime.Now.TimeOfDay;
                 db.qmTransfer.Add(transfer);
                 db.Entry(transfer).State = System.Data.Entity.EntityState.Added;
                 // Success reflects only the transfer insert. The EndTime update that closes the
                 // original ticket is saved afterwards and does not affect the result.
                 result = db.SaveChanges();
-                TicketSeg.EndTime = DateTime.Now;
-                db.Entry(TicketSeg).State = System.Data.Entity.EntityState.Modified;
+                ticket.EndTime = DateTime.Now;
+                db.Entry(ticket).State = System.Data.Entity.EntityState.Modified;
                 db.SaveChanges();
             }
             if (result == 1)
@@ -431,26 +421,20 @@ namespace Dorrabex.QMagic.WebApi.Helpers
             int result = 0;
             using (var db = new QMagicEntities())
             {
-                var TransferSegment = db.qmSegment.Find(_SegmentID);
-                var TicketSeg = db.qmTicket.Find(_TicketID);
-                qmTicket ticket = db.qmTicket.Find(TicketSeg.TicketID);
-                TimeSpan firstcall;
-                TimeSpan.TryParse(TicketSeg.CallingTime.Value.ToShortTimeString(), out firstcall);
-                TimeSpan second;
-                TimeSpan.TryParse(DateTime.Now.ToShortTimeString(), out second);
+                var ticket = db.qmTicket.Find(_TicketID);
                 qmTransferService transfer = new qmTransferService();
-                transfer.FirstCallTime = TicketSeg.CallingTime.Value.TimeOfDay;
+                transfer.FirstCallTime = ticket.CallingTime.Value.TimeOfDay;
                 transfer.TransferSegmentID = _SegmentID;
                 transfer.TerminalID = _TerminalID;
-                transfer.TicketID = TicketSeg.TicketID;
+                transfer.TicketID = ticket.TicketID;
                 transfer.TransferTime = DateTime.Now.TimeOfDay;
                 db.qmTransferService.Add(transfer);
                 db.Entry(transfer).State = System.Data.Entity.EntityState.Added;
                 // Success reflects only the transfer insert. The EndTime update on the ticket is
                 // saved separately afterwards.
                 result = db.SaveChanges();
-                TicketSeg.EndTime = DateTime.Now;
-                db.Entry(TicketSeg).State = System.Data.Entity.EntityState.Modified;
+                ticket.EndTime = DateTime.Now;
+                db.Entry(ticket).State = System.Data.Entity.EntityState.Modified;
                 db.SaveChanges();
             }
             if (result == 1)
