@@ -83,9 +83,7 @@ namespace Dorrabex.QMagic.WebApi.Helpers
 
             // Every "line" element of the macro is one rule, processed in order. A line whose type
             // matches none of the handled values is skipped.
-            var ff = (from Element in XElement.Parse(Macro.XMLField).Elements("line") select Element);
-
-            foreach (XElement item in ff)
+            foreach (XElement item in XElement.Parse(Macro.XMLField).Elements("line"))
             {
                 if (item.Attribute("type").Value == "APPOINTMENT")
                 {
@@ -96,13 +94,13 @@ namespace Dorrabex.QMagic.WebApi.Helpers
                         qmAppointment appointment = dbc.qmAppointment.Find(appointmentid);
                         if (appointment == null) continue;
 
-                        DateTime right = DateTime.Now;
+                        DateTime now = DateTime.Now;
                         // The window allows tickets printed up to 59 seconds from now. Anything
                         // printed earlier than now gives a negative difference and therefore
                         // passes this bound.
                         TimeSpan difference = TimeSpan.Parse("00:00:59");
 
-                        var allticket = dbc.qmTicket.Where(x => x.AppointmentID == appointment.AppointmentID).Where(x => x.PrintTime.Day == right.Day).Where(x => x.PrintTime.Month == right.Month).Where(x => x.PrintTime.Year == right.Year).Where(x => x.IsPrinted == true).Where(x => x.CalledTerminalID == null).Where(x => x.CalledUserID == null).Where(x => x.NoShow != true).Where(x => x.TicketNote != "CANCELLED BY APPOINTMENT SERVICE").ToList();
+                        var appointmentTickets = dbc.qmTicket.Where(x => x.AppointmentID == appointment.AppointmentID).Where(x => x.PrintTime.Day == now.Day).Where(x => x.PrintTime.Month == now.Month).Where(x => x.PrintTime.Year == now.Year).Where(x => x.IsPrinted == true).Where(x => x.CalledTerminalID == null).Where(x => x.CalledUserID == null).Where(x => x.NoShow != true).Where(x => x.TicketNote != "CANCELLED BY APPOINTMENT SERVICE").ToList();
 
                         qmTicket selectedTicket = new qmTicket();
 
@@ -110,12 +108,12 @@ namespace Dorrabex.QMagic.WebApi.Helpers
                         // selectedTicket starts as an empty qmTicket with a default PrintTime.
                         // Each later candidate only replaces it when its PrintTime is later than
                         // the current choice, so the latest qualifying print wins.
-                        foreach (qmTicket aticket in allticket)
+                        foreach (qmTicket aticket in appointmentTickets)
                         {
-                            TimeSpan left2 = Convert.ToDateTime(selectedTicket.PrintTime) - right;
-                            TimeSpan right2 = Convert.ToDateTime(aticket.PrintTime) - right;
+                            TimeSpan selectedOffset = selectedTicket.PrintTime - now;
+                            TimeSpan candidateOffset = aticket.PrintTime - now;
 
-                            if (right2 < difference && right2 > left2)
+                            if (candidateOffset < difference && candidateOffset > selectedOffset)
                             {
                                 selectedTicket = aticket;
                             }
@@ -253,11 +251,10 @@ namespace Dorrabex.QMagic.WebApi.Helpers
 
                 if (item.Attribute("type").Value == "ST")
                 {
-                    var st = (from Element in item.Elements("st") select Element);
-                    foreach (XElement st2 in st)
+                    foreach (XElement st in item.Elements("st"))
                     {
-                        int serviceid = Convert.ToInt32(st2.Element("service").Value);
-                        int segmentid = Convert.ToInt32(st2.Element("segment").Value);
+                        int serviceid = Convert.ToInt32(st.Element("service").Value);
+                        int segmentid = Convert.ToInt32(st.Element("segment").Value);
 
                         using (QMagicEntities dbcontext = new QMagicEntities())
                         {
@@ -315,17 +312,15 @@ namespace Dorrabex.QMagic.WebApi.Helpers
                 {
                     var fifotickets = new List<qmTicket>();
 
-                    var fifo = (from Element in item.Elements("fifo") select Element);
-
-                    foreach (XElement fifo2 in fifo)
+                    foreach (XElement fifo in item.Elements("fifo"))
                     {
-                        int serviceid = Convert.ToInt32(fifo2.Element("service").Value);
-                        int segmentid = Convert.ToInt32(fifo2.Element("segment").Value);
-                        qmTicket getTicket = GetTicket(serviceid, segmentid);
-                        // GetTicket signals "nothing waiting" with TicketID 0 rather than null.
-                        if (getTicket.TicketID != 0)
+                        int serviceid = Convert.ToInt32(fifo.Element("service").Value);
+                        int segmentid = Convert.ToInt32(fifo.Element("segment").Value);
+                        qmTicket waitingTicket = GetOldestWaitingTicket(serviceid, segmentid);
+                        // GetOldestWaitingTicket signals "nothing waiting" with TicketID 0 rather than null.
+                        if (waitingTicket.TicketID != 0)
                         {
-                            fifotickets.Add(getTicket);
+                            fifotickets.Add(waitingTicket);
                         }
 
                     }
@@ -345,18 +340,16 @@ namespace Dorrabex.QMagic.WebApi.Helpers
 
                 if (item.Attribute("type").Value == "Advance")
                 {
-                    List<AdvanceItem> _adItem = new List<XTO.AdvanceItem>();
-
-                    var ad = (from Element in item.Elements("ad") select Element);
+                    List<AdvanceItem> advanceItems = new List<AdvanceItem>();
 
                     // TotalAd is the length of one rotation cycle. For example, counts 3 and 1
                     // give a cycle of 4 calls.
                     int TotalAd = 0;
-                    foreach (XElement ad2 in ad)
+                    foreach (XElement ad in item.Elements("ad"))
                     {
-                        int serviceid = Convert.ToInt32(ad2.Element("service").Value);
-                        int segmentid = Convert.ToInt32(ad2.Element("segment").Value);
-                        int callcount = Convert.ToInt32(ad2.Element("count").Value);
+                        int serviceid = Convert.ToInt32(ad.Element("service").Value);
+                        int segmentid = Convert.ToInt32(ad.Element("segment").Value);
+                        int callcount = Convert.ToInt32(ad.Element("count").Value);
 
                         TotalAd += callcount;
                         AdvanceItem adv = new AdvanceItem()
@@ -365,7 +358,7 @@ namespace Dorrabex.QMagic.WebApi.Helpers
                             SegmentID = segmentid,
                             CallCount = callcount
                         };
-                        _adItem.Add(adv);
+                        advanceItems.Add(adv);
                     }
 
                     using (QMagicEntities dbc = new QMagicEntities())
@@ -373,19 +366,19 @@ namespace Dorrabex.QMagic.WebApi.Helpers
                         // The last TotalAd calls across all desks are counted against each pair's
                         // quota. This is not limited to this desk. With quotas 3/1, where the last
                         // 4 calls were 3 of pair A and 1 of pair B, both quotas reach 0.
-                        var last10tickets = dbc.qmTicket
+                        var lastCalledTickets = dbc.qmTicket
                             .Where(x => x.CallingTime != null)
                             .Where(y => y.CalledTerminalID != null)
                             .OrderByDescending(z => z.CallingTime)
                             .Take(TotalAd).ToList();
 
-                        foreach (qmTicket item2 in last10tickets)
+                        foreach (qmTicket calledTicket in lastCalledTickets)
                         {
                             // The segment is derived from the ticket's service, number and prefix,
                             // because tickets do not store it directly.
-                            int targetsegmentid = ReturnTicketSegment(Convert.ToInt32(item2.ServiceID), Convert.ToInt32(item2.TicketNumber), item2.TicketPrefix);
+                            int targetsegmentid = GetTicketSegmentID(Convert.ToInt32(calledTicket.ServiceID), Convert.ToInt32(calledTicket.TicketNumber), calledTicket.TicketPrefix);
 
-                            var adSelected = _adItem.Where(x => x.ServiceID == item2.ServiceID).Where(y => y.SegmentID == targetsegmentid).FirstOrDefault();
+                            var adSelected = advanceItems.Where(x => x.ServiceID == calledTicket.ServiceID).Where(y => y.SegmentID == targetsegmentid).FirstOrDefault();
                             if (adSelected != null)
                             {
                                 adSelected.CallCount -= 1;
@@ -397,14 +390,14 @@ namespace Dorrabex.QMagic.WebApi.Helpers
 
                     // The first pair in macro order that still has quota and a waiting ticket is
                     // served.
-                    foreach (AdvanceItem addd in _adItem)
+                    foreach (AdvanceItem advanceItem in advanceItems)
                     {
-                        if (addd.CallCount > 0)
+                        if (advanceItem.CallCount > 0)
                         {
-                            qmTicket getTicket = GetTicket(addd.ServiceID, addd.SegmentID);
-                            if (getTicket.TicketID != 0)
+                            qmTicket waitingTicket = GetOldestWaitingTicket(advanceItem.ServiceID, advanceItem.SegmentID);
+                            if (waitingTicket.TicketID != 0)
                             {
-                                returnTicket = getTicket;
+                                returnTicket = waitingTicket;
                                 break;
                             }
                         }
@@ -419,12 +412,12 @@ namespace Dorrabex.QMagic.WebApi.Helpers
                     // The fallback is used when every pair with quota left is empty. In that case
                     // the oldest waiting ticket among all pairs is served, ignoring quotas.
                     var nextFifo = new List<qmTicket>();
-                    foreach (AdvanceItem addd in _adItem)
+                    foreach (AdvanceItem advanceItem in advanceItems)
                     {
-                        qmTicket getTicket = GetTicket(addd.ServiceID, addd.SegmentID);
-                        if (getTicket.TicketID != 0)
+                        qmTicket waitingTicket = GetOldestWaitingTicket(advanceItem.ServiceID, advanceItem.SegmentID);
+                        if (waitingTicket.TicketID != 0)
                         {
-                            nextFifo.Add(getTicket);
+                            nextFifo.Add(waitingTicket);
                         }
                     }
 
@@ -443,10 +436,9 @@ namespace Dorrabex.QMagic.WebApi.Helpers
             {
                 if (returnTicket != null)
                 {
-                    qmTicket selectedticket = new qmTicket();
                     // The ticket is reloaded so the call is recorded against the stored row rather
                     // than the detached copy.
-                    selectedticket = dbC.qmTicket.Find(returnTicket.TicketID);
+                    qmTicket selectedticket = dbC.qmTicket.Find(returnTicket.TicketID);
                     if (selectedticket != null)
                     {
                         // The first calling time and desk are kept when a ticket is called again.

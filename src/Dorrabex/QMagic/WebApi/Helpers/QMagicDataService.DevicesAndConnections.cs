@@ -354,7 +354,6 @@ namespace Dorrabex.QMagic.WebApi.Helpers
                     selectedTicket.CalledUserID = ticket.CalledUserID;
                     selectedTicket.EndTime = ticket.EndTime;
                     selectedTicket.IsPrinted = ticket.IsPrinted;
-                    selectedTicket.NoShow = ticket.NoShow;
                     selectedTicket.SegmentID = ticket.SegmentID;
                     selectedTicket.TicketNote = ticket.TicketNote;
                 }

@@ -55,10 +55,9 @@ namespace Dorrabex.QMagic.WebApi.Helpers
             var returnTicket = new qmTicket();
             using (var ctx = new QMagicEntities())
             {
-                var _Ticket = new qmTicket();
                 // The highest TicketID is taken as the last called ticket. CallingTime plays no
                 // part in the ordering.
-                _Ticket = ctx.qmTicket.Where(x => x.CalledTerminalID == TerminalID).OrderByDescending(y => y.TicketID).FirstOrDefault();
+                var _Ticket = ctx.qmTicket.Where(x => x.CalledTerminalID == TerminalID).OrderByDescending(y => y.TicketID).FirstOrDefault();
                 if (_Ticket != null)
                 {
                     returnTicket.BranchID = _Ticket.BranchID;
@@ -84,7 +83,7 @@ namespace Dorrabex.QMagic.WebApi.Helpers
             return returnTicket;
         }
 
-        private qmTicket GetTicket(int ServiceID , int SegmentID)
+        private qmTicket GetOldestWaitingTicket(int ServiceID , int SegmentID)
         {
             // When no waiting ticket matches, the caller gets an empty qmTicket rather than null.
             var returnTicket = new qmTicket();
@@ -92,7 +91,7 @@ namespace Dorrabex.QMagic.WebApi.Helpers
             {
                var service = ctx.qmService.Find(ServiceID);
                var segment = ctx.qmSegment.Find(SegmentID);
-                var _Ticket = new qmTicket();
+                qmTicket _Ticket;
                 // A segment prefix takes precedence over its number range. The range is used only
                 // when the prefix is null.
                 if (segment.SegmentPrefix != null)
@@ -128,10 +127,6 @@ namespace Dorrabex.QMagic.WebApi.Helpers
                     returnTicket.EndTime = _Ticket.EndTime;
                     returnTicket.SegmentID = _Ticket.SegmentID;
                     returnTicket.TicketNote = _Ticket.TicketNote;
-
-                    returnTicket.AppointmentID = _Ticket.AppointmentID;
-                    returnTicket.AutoTransferRuleID = _Ticket.AutoTransferRuleID;
-                    returnTicket.BranchID = _Ticket.BranchID;
                 }
             }
             return returnTicket;
@@ -149,9 +144,9 @@ namespace Dorrabex.QMagic.WebApi.Helpers
 
         }
 
-        private int ReturnTicketSegment(int ServiceID , int TicketNumber , string TicketPrefix)
+        private int GetTicketSegmentID(int ServiceID , int TicketNumber , string TicketPrefix)
         {
-            var segment = new qmSegment();
+            qmSegment segment;
             using (var ctx = new QMagicEntities())
             {
                 // A prefix match within the service is tried first. A number range is consulted
