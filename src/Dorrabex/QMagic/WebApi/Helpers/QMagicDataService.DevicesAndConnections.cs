@@ -21,8 +21,7 @@ namespace Dorrabex.QMagic.WebApi.Helpers
             {
                 using (QMagicEntities db = new QMagicEntities())
                 {
-                    Models.qmTicket ticket = new Models.qmTicket();
-                    ticket = db.qmTicket.Find(TicketID);
+                    Models.qmTicket ticket = db.qmTicket.Find(TicketID);
                     if (ticket != null)
                     {
                         // Uses server local time, so CallingTime values compare correctly only
@@ -48,8 +47,8 @@ namespace Dorrabex.QMagic.WebApi.Helpers
                             db.SaveChanges();
                         }
                     }
-                    List<Models.qmTransfer> transfer = db.qmTransfer.Where(x => x.TicketID == TicketID).ToList();
-                    foreach (var tran in transfer)
+                    List<Models.qmTransfer> transfers = db.qmTransfer.Where(x => x.TicketID == TicketID).ToList();
+                    foreach (var tran in transfers)
                     {
                         if (tran != null)
                         {
@@ -105,8 +104,7 @@ namespace Dorrabex.QMagic.WebApi.Helpers
             Models.qmScreenDesign screendesign = new Models.qmScreenDesign();
             using (QMagicEntities db = new QMagicEntities())
             {
-                Models.qmScreenDesign design = new Models.qmScreenDesign();
-                design = db.qmScreenDesign.Find(ScreenID);
+                Models.qmScreenDesign design = db.qmScreenDesign.Find(ScreenID);
                 screendesign.DesignName = design.DesignName;
                 screendesign.DesignSource = design.DesignSource;
                 screendesign.DesignType = design.DesignType;
@@ -272,12 +270,12 @@ namespace Dorrabex.QMagic.WebApi.Helpers
             {
                 // Picks the first history row of this ticket at this terminal that has not yet
                 // been called; a null IsCalled counts the same as false.
-                Models.qmTicketHistory cancelCallFromPark = 
+                Models.qmTicketHistory parkEntry = 
                     db.qmTicketHistory.Where(x => x.TicketID == _TicketID && x.TerminalID == _TerminalID && (x.IsCalled == null || x.IsCalled == false)).FirstOrDefault();
-                if (cancelCallFromPark == null) return false;
-                cancelCallFromPark.IsCalled = true;
-                cancelCallFromPark.ActionEndTime = DateTime.Now;
-                db.Entry(cancelCallFromPark).State = EntityState.Modified;
+                if (parkEntry == null) return false;
+                parkEntry.IsCalled = true;
+                parkEntry.ActionEndTime = DateTime.Now;
+                db.Entry(parkEntry).State = EntityState.Modified;
                 // The result is true only when exactly one row was written, which is the single
                 // history row changed here.
                 rowCount = db.SaveChanges();
@@ -302,7 +300,6 @@ namespace Dorrabex.QMagic.WebApi.Helpers
                 Models.qmTerminal terminal = db.qmTerminal.Find(TerminalID);
                 if(terminal != null)
                 {
-                    selectedTerminal = new Models.qmTerminal();
                     selectedTerminal.AutoTransferTerminalID = terminal.AutoTransferTerminalID;
                     selectedTerminal.TerminalID = TerminalID;
                     selectedTerminal.TerminalName = terminal.TerminalName;
@@ -419,9 +416,8 @@ namespace Dorrabex.QMagic.WebApi.Helpers
                 {
 
                     #region Terminale açılmış diğer bağlantıları temizle
-                    List<Models.qmTerminalConnection> connection = new List<Models.qmTerminalConnection>();
-                    connection = db.qmTerminalConnection.Where(x => x.TerminalID == TerminalID).ToList();
-                    foreach (var item in connection)
+                    List<Models.qmTerminalConnection> connections = db.qmTerminalConnection.Where(x => x.TerminalID == TerminalID).ToList();
+                    foreach (var item in connections)
                     {
                         db.qmTerminalConnection.Remove(item);
                         db.Entry(item).State = System.Data.Entity.EntityState.Deleted;
@@ -455,8 +451,8 @@ namespace Dorrabex.QMagic.WebApi.Helpers
         {
             using(QMagicEntities db = new QMagicEntities())
             {
-                Models.qmScreenDesign bmpAddress = db.qmScreenDesign.Find(TicketDesignID);
-                return bmpAddress.DesignSource;
+                Models.qmScreenDesign design = db.qmScreenDesign.Find(TicketDesignID);
+                return design.DesignSource;
             }
         }
         public List<Models.qmScreenDesign> GetTicketDesigns()
@@ -486,11 +482,11 @@ namespace Dorrabex.QMagic.WebApi.Helpers
         /// </summary>
         public List<Models.qmMainDisplay> GetMainDisplaysOfTerminal(int TerminalID)
         {
-            List<Models.qmMainDisplay> dislayList = new List<Models.qmMainDisplay>();
+            List<Models.qmMainDisplay> displayList = new List<Models.qmMainDisplay>();
             using (QMagicEntities db = new QMagicEntities())
             {
-                List<Models.qmMDResponsibility> mainDisplays = db.qmMDResponsibility.Where(x => x.TerminalID == TerminalID).ToList();
-                foreach (var item in mainDisplays)
+                List<Models.qmMDResponsibility> responsibilities = db.qmMDResponsibility.Where(x => x.TerminalID == TerminalID).ToList();
+                foreach (var item in responsibilities)
                 {
                     Models.qmMainDisplay md = db.qmMainDisplay.Find(item.MainDisplayID);
                     Models.qmMainDisplay selectedMainDisplay = new Models.qmMainDisplay();
@@ -514,10 +510,10 @@ namespace Dorrabex.QMagic.WebApi.Helpers
                     selectedMainDisplay.ScrollMessageTime = md.ScrollMessageTime;
                     selectedMainDisplay.ShowServiceCode = md.ShowServiceCode;
                     selectedMainDisplay.ShowTerminalNo = md.ShowTerminalNo;
-                    dislayList.Add(selectedMainDisplay);
+                    displayList.Add(selectedMainDisplay);
                 }
             }
-            return dislayList;
+            return displayList;
         }
         /// <summary>
         /// Returns the responsibility row that links this terminal to this main display, mainly for
@@ -529,7 +525,6 @@ namespace Dorrabex.QMagic.WebApi.Helpers
             using(QMagicEntities db = new QMagicEntities())
             {
                 Models.qmMDResponsibility selected = db.qmMDResponsibility.Where(x => x.TerminalID == TerminalID).Where(x => x.MainDisplayID == MainDisplayID).FirstOrDefault();
-                arrowDirection = new Models.qmMDResponsibility();
                 arrowDirection.ArrowDirection = selected.ArrowDirection;
                 arrowDirection.FakeID = selected.FakeID;
                 arrowDirection.MainDisplayID = selected.MainDisplayID;
