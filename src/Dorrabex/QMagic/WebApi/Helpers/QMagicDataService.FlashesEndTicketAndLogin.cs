@@ -74,13 +74,12 @@ namespace Dorrabex.QMagic.WebApi.Helpers
                         qmConfig Settings = GetConfig();
 
                         //send mobile if necessary
-                        bool IsMobile = MobileTicketingEnabled;
-                        if (IsMobile)
+                        if (MobileTicketingEnabled)
                         {
                             if (DeviceToken != "")
                             {
                                 var gcmPushMessage = new Notification { serverKey = Settings.MobileServerKey, senderId = Settings.MobileSenderID };
-                                var result = gcmPushMessage.SendNotification(DeviceToken, Settings.MobileTitle, Settings.MobileDescription);
+                                gcmPushMessage.SendNotification(DeviceToken, Settings.MobileTitle, Settings.MobileDescription);
 
                             }
                         }
@@ -98,8 +97,7 @@ namespace Dorrabex.QMagic.WebApi.Helpers
         {
             if (TicketID != 0)
             {
-                qmTicket ticket;
-                ticket = GetTicket(TicketID);
+                qmTicket ticket = GetTicket(TicketID);
                 qmConfig Settings = GetConfig();
                 bool result = false;
                 if (ticket.CustomerID!=null && ticket.CustomerID!=0)
@@ -127,8 +125,7 @@ namespace Dorrabex.QMagic.WebApi.Helpers
                 }
                 else result = EndTicketMethod(ticket.TicketID, false, "");
 
-                if (result) return true;
-                else return false;
+                return result;
 
             }
             else return false;
@@ -137,32 +134,30 @@ namespace Dorrabex.QMagic.WebApi.Helpers
         {
             using (QMagicEntities db = new QMagicEntities())
             {
-                qmConfig Config;
-                Config = db.qmConfig.FirstOrDefault<qmConfig>();
-                return Config;
+                return db.qmConfig.FirstOrDefault<qmConfig>();
             }
         }
         public qmUser LoginUser(string Username, string Password)
         {
-            qmUser user1 = new qmUser();
+            qmUser result = new qmUser();
             using (QMagicEntities db = new QMagicEntities())
             {
                 qmUser user = db.qmUser.Where(x => x.Username == Username).Where(y => y.Password == Password).FirstOrDefault();
                 if (user != null) //once there is a result
                 {
-                    user1.CorporateNumber = user.CorporateNumber;
-                    user1.CreatedUserID = user.CreatedUserID;
-                    user1.CreationDate = user.CreationDate;
-                    user1.FullName = user.FullName;
-                    user1.Gender = user.Gender;
-                    user1.Password = user.Password;
-                    user1.ProfilePicture = user.ProfilePicture;
-                    user1.UserID = user.UserID;
-                    user1.Username = user.Username;
-                    user1.UserRoleID = user.UserRoleID;
+                    result.CorporateNumber = user.CorporateNumber;
+                    result.CreatedUserID = user.CreatedUserID;
+                    result.CreationDate = user.CreationDate;
+                    result.FullName = user.FullName;
+                    result.Gender = user.Gender;
+                    result.Password = user.Password;
+                    result.ProfilePicture = user.ProfilePicture;
+                    result.UserID = user.UserID;
+                    result.Username = user.Username;
+                    result.UserRoleID = user.UserRoleID;
                 }
             }
-            return user1;
+            return result;
         }
     }
 }
