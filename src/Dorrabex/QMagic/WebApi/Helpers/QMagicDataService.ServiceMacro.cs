@@ -23,11 +23,10 @@ namespace Dorrabex.QMagic.WebApi.Helpers
             var terminal = new qmTerminal();
             var list = new List<qmTicket>();
             var ttList = new List<qmTicket>();
-            var addlist = new List<qmTicket>();
-            var listt = new List<qmTicket>();
-            var hList = new List<qmTicket>();
+            var advanceTickets = new List<qmTicket>();
+            var appointmentTickets = new List<qmTicket>();
             var stList = new List<qmTicket>();
-            var fifoDa= new List<qmTicket>();
+            var fifoCandidates= new List<qmTicket>();
             var fifoList= new List<qmTicket>();
             int count = 0;
             using (var context = new QMagicEntities())
@@ -42,13 +41,13 @@ namespace Dorrabex.QMagic.WebApi.Helpers
                         // TerminalID.
                         if (MacroID == null)
                         {
-                            macro = GetMacroByTerminal(Convert.ToInt32(TerminalID));
-                            terminal = GetTerminal( Convert.ToInt32(TerminalID));
+                            macro = GetMacroByTerminal(TerminalID);
+                            terminal = GetTerminal(TerminalID);
                         }
                         else
                         {
                             macro = context.qmMacro.Find(MacroID);
-                            terminal = GetTerminal( Convert.ToInt32(TerminalID));
+                            terminal = GetTerminal(TerminalID);
                         }
                         foreach (XElement xElement in XElement.Parse(macro.XMLField).Elements("line"))
                         {
@@ -63,13 +62,12 @@ namespace Dorrabex.QMagic.WebApi.Helpers
                                 if (app == null) continue;
                                 
                                 var now = DateTime.Now;
-                                var time1 = TimeSpan.Parse("00:00:59");
                                 var toCall = context.qmTicket.Where(x => x.AppointmentID == app.AppointmentID && x.BranchID == terminal.BranchID && x.PrintTime.Day ==now.Day && x.PrintTime.Month == now.Month && x.PrintTime.Year==now.Year
                                 && x.IsPrinted == true && x.CalledTerminalID == null && x.CalledUserID == null
                                 && x.NoShow != true && x.TicketNote != "CANCELLED BY APPOINTMENT SERVICE");
                                 if (toCall.Count() > 0)
                                 {
-                                    hList.AddRange(toCall);
+                                    appointmentTickets.AddRange(toCall);
                                 }
                             }
                             if (xElement.Attribute("type").Value == "TT")
@@ -142,34 +140,34 @@ namespace Dorrabex.QMagic.WebApi.Helpers
 
                             if (xElement.Attribute("type").Value == "FIFO")
                             {
-                                // fifoDa is reset for each FIFO line, but fifoList keeps growing,
-                                // so several FIFO lines add up in fifoList.
-                                fifoDa.Clear();
-                                var temp = new List<qmTicket>();
-                                var srCounvlist = new List<qmSegment>();
+                                // fifoCandidates is reset for each FIFO line, but fifoList keeps
+                                // growing, so several FIFO lines add up in fifoList.
+                                fifoCandidates.Clear();
+                                var lineTickets = new List<qmTicket>();
+                                var fifoSegments = new List<qmSegment>();
                                 foreach (XElement item in xElement.Elements("fifo"))
                                 {
                                     int serviceID = Convert.ToInt32(item.Element("service").Value);
                                     int segmentid = Convert.ToInt32(item.Element("segment").Value);
-                                    srCounvlist.Add(context.qmSegment.Find(segmentid));
+                                    fifoSegments.Add(context.qmSegment.Find(segmentid));
 
-                                    var temp2 = GetListTicket(serviceID, segmentid);
-                                    if (temp2.Count() > 0)
+                                    var waitingTickets = GetListTicket(serviceID, segmentid);
+                                    if (waitingTickets.Count() > 0)
                                     {
-                                        temp.AddRange(temp2.OrderBy(x => x.PrintTime));
+                                        lineTickets.AddRange(waitingTickets.OrderBy(x => x.PrintTime));
 
                                     }
                                 }
-                                fifoDa.AddRange(temp);
+                                fifoCandidates.AddRange(lineTickets);
                                 // Tickets are grouped by segment in ascending SegmentPriority and
                                 // sorted by PrintTime inside each group. Across segments, a ticket
                                 // in a higher-priority segment is called before an older ticket in
                                 // a lower one.
-                                srCounvlist = srCounvlist.OrderBy(x => x.SegmentPriority).ToList();
-                                foreach (var segment in srCounvlist)
+                                fifoSegments = fifoSegments.OrderBy(x => x.SegmentPriority).ToList();
+                                foreach (var segment in fifoSegments)
                                 {
-                                    var ttt = fifoDa.Where(x => x.SegmentID == segment.SegmentID && x.BranchID ==terminal.BranchID).OrderBy(x => x.PrintTime).ToList();
-                                    fifoList.AddRange(ttt);
+                                    var segmentTickets = fifoCandidates.Where(x => x.SegmentID == segment.SegmentID && x.BranchID ==terminal.BranchID).OrderBy(x => x.PrintTime).ToList();
+                                    fifoList.AddRange(segmentTickets);
                                 }
                             }
 
@@ -222,7 +220,7 @@ namespace Dorrabex.QMagic.WebApi.Helpers
                                     foreach (var item in tempTickets)
                                     {
                                         if (item.BranchID == terminal.BranchID)
-                                            listt.Add(item);
+                                            advanceTickets.Add(item);
                                     }
                                 }
 
@@ -234,11 +232,11 @@ namespace Dorrabex.QMagic.WebApi.Helpers
                         }
 
                         // Nulls would otherwise reach the copy loop below.
-                        hList.RemoveAll(item => item == null);
+                        appointmentTickets.RemoveAll(item => item == null);
                         stList.RemoveAll(item => item == null);
                         ttList.RemoveAll(item => item == null);
                         fifoList.RemoveAll(item => item == null);
-                        listt.RemoveAll(item => item == null);
+                        advanceTickets.RemoveAll(item => item == null);
 
                         // Second pass: the XML is parsed again so lists are appended in the same
                         // line order as the rules. A type that appears twice appends its whole
@@ -248,7 +246,7 @@ namespace Dorrabex.QMagic.WebApi.Helpers
 
                             if (xElement.Attribute("type").Value == "APPOINTMENT")
                             {
-                                list.AddRange(hList);
+                                list.AddRange(appointmentTickets);
                             }
                             else if (xElement.Attribute("type").Value == "TT")
                             {
@@ -267,13 +265,14 @@ namespace Dorrabex.QMagic.WebApi.Helpers
                                 int i = 0;
                                 int emptyRounds = 0;
                                 // Each round takes up to the remaining quota per service/segment
-                                // entry and removes those tickets from listt. The rounds continue
-                                // until listt is empty, which interleaves the entries in weighted
-                                // turns, or until a round at full quota takes nothing: the tickets
-                                // left then belong to another line or to an entry with no quota.
-                                while (listt.Count > 0)
+                                // entry and removes those tickets from advanceTickets. The rounds
+                                // continue until advanceTickets is empty, which interleaves the
+                                // entries in weighted turns, or until a round at full quota takes
+                                // nothing: the tickets left then belong to another line or to an
+                                // entry with no quota.
+                                while (advanceTickets.Count > 0)
                                 {
-                                    int left = listt.Count;
+                                    int left = advanceTickets.Count;
                                     foreach (XElement item in xElement.Elements("ad"))
                                     {
                                         int serviceID = Convert.ToInt32(item.Element("service").Value);
@@ -303,17 +302,17 @@ namespace Dorrabex.QMagic.WebApi.Helpers
 
                                         // Take with a count of zero or less yields no tickets for
                                         // that entry in this round.
-                                        var tempList = listt.Where(x => x.ServiceID == serviceID && x.SegmentID == segmentid).Take(callCount).ToList();
+                                        var tempList = advanceTickets.Where(x => x.ServiceID == serviceID && x.SegmentID == segmentid).Take(callCount).ToList();
                                         foreach (var listitem in tempList)
                                         {
-                                            listt.Remove(listitem);
+                                            advanceTickets.Remove(listitem);
                                         }
 
                                         list.AddRange(tempList);
 
                                         i++;
                                     }
-                                    if (listt.Count == left && ++emptyRounds > 1)
+                                    if (advanceTickets.Count == left && ++emptyRounds > 1)
                                     {
                                         break;
                                     }
@@ -393,7 +392,7 @@ namespace Dorrabex.QMagic.WebApi.Helpers
                     ticketList = context.qmTicket.Where(x => x.ServiceID == ServiceID && x.TicketNumber >=segment.TicketStartNumber && x.TicketNumber <=segment.TicketFinishNumber && x.CallingTime == null && x.CalledTerminalID == null)
                                    .OrderBy(t => t.PrintTime)
                                    .ToList();
-                    result = ticketList;
+                result = ticketList;
                 
             }
             return result;
