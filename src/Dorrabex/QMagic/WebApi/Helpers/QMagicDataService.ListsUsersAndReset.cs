@@ -206,11 +206,11 @@ namespace Dorrabex.QMagic.WebApi.Helpers
 
                 foreach (qmTicket ttl in tl)
                 {
-                    qmTicket newtick = ctx.qmTicket.Find(ttl.TicketID);
-                    newtick.CallingTime = DateTime.Now;
-                    newtick.EndTime = DateTime.Now;
-                    newtick.TicketNote = "CANCELLED BY SYSTEM";
-                    ctx.Entry(newtick).State = System.Data.Entity.EntityState.Modified;
+                    qmTicket waitingTicket = ctx.qmTicket.Find(ttl.TicketID);
+                    waitingTicket.CallingTime = DateTime.Now;
+                    waitingTicket.EndTime = DateTime.Now;
+                    waitingTicket.TicketNote = "CANCELLED BY SYSTEM";
+                    ctx.Entry(waitingTicket).State = System.Data.Entity.EntityState.Modified;
                     ctx.SaveChanges();
                 }
 
@@ -221,16 +221,16 @@ namespace Dorrabex.QMagic.WebApi.Helpers
                     ctx.SaveChanges();
                 }
 
-                foreach (qmTransfer qh in tList)
+                foreach (qmTransfer qt in tList)
                 {
-                    qmTransfer tf = ctx.qmTransfer.Find(qh.TransferID);
+                    qmTransfer tf = ctx.qmTransfer.Find(qt.TransferID);
                     ctx.qmTransfer.Remove(tf);
                     ctx.SaveChanges();
                 }
 
-                foreach (qmTransferService qh in tsList)
+                foreach (qmTransferService qt in tsList)
                 {
-                    qmTransferService tf = ctx.qmTransferService.Find(qh.TransferServiceID);
+                    qmTransferService tf = ctx.qmTransferService.Find(qt.TransferServiceID);
                     ctx.qmTransferService.Remove(tf);
                     ctx.SaveChanges();
                 }
@@ -238,7 +238,7 @@ namespace Dorrabex.QMagic.WebApi.Helpers
                 TimeSpan tspan = new TimeSpan(0);
                 foreach (var ticket in firstTickets)
                 {
-                    var wts = Convert.ToDateTime(ticket.CallingTime) - Convert.ToDateTime(ticket.PrintTime);
+                    var wts = Convert.ToDateTime(ticket.CallingTime) - ticket.PrintTime;
                     tspan += wts;
                 }
                 if (firstTickets.Count > 0)
@@ -247,9 +247,9 @@ namespace Dorrabex.QMagic.WebApi.Helpers
                 }
                 if (tspan.Ticks > 0)
                 {
-                    var newService = ctx.qmService.Find(ServiceID);
-                    newService.AvgWaitingTime = tspan;
-                    ctx.Entry(newService).State = System.Data.Entity.EntityState.Modified;
+                    var service = ctx.qmService.Find(ServiceID);
+                    service.AvgWaitingTime = tspan;
+                    ctx.Entry(service).State = System.Data.Entity.EntityState.Modified;
                     ctx.SaveChanges();
                 }
                 return true;
@@ -262,20 +262,20 @@ namespace Dorrabex.QMagic.WebApi.Helpers
             using (var ctx = new QMagicEntities())
             {
                 //Get all branches
-                List<qmBranch> trm = ctx.qmBranch.ToList<qmBranch>();
-                foreach (qmBranch itrm in trm)
+                List<qmBranch> branches = ctx.qmBranch.ToList<qmBranch>();
+                foreach (qmBranch branch in branches)
                 {
-                    qmBranch trmnew = new qmBranch()
+                    qmBranch copy = new qmBranch()
                     {
-                        BranchCode = itrm.BranchCode,
-                        BranchID = itrm.BranchID,
-                        BranchName = itrm.BranchName,
-                        CentralBranchID = itrm.CentralBranchID,
-                        CreationDate = itrm.CreationDate,
-                        IPAddress = itrm.IPAddress,
-                        PortNumber = itrm.PortNumber
+                        BranchCode = branch.BranchCode,
+                        BranchID = branch.BranchID,
+                        BranchName = branch.BranchName,
+                        CentralBranchID = branch.CentralBranchID,
+                        CreationDate = branch.CreationDate,
+                        IPAddress = branch.IPAddress,
+                        PortNumber = branch.PortNumber
                     };
-                    lst.Add(trmnew);
+                    lst.Add(copy);
                 }
             }
             return lst;
@@ -287,32 +287,32 @@ namespace Dorrabex.QMagic.WebApi.Helpers
             using (var ctx = new QMagicEntities())
             {
                 //Get counter displays of terminal
-                List<qmCounterDisplay> trm = (from row in ctx.qmCounterDisplay where row.TerminalID == TerminalID && row.InterfaceID == InterfaceID select row).ToList<qmCounterDisplay>();
-                foreach (qmCounterDisplay itrm in trm)
+                List<qmCounterDisplay> displays = (from row in ctx.qmCounterDisplay where row.TerminalID == TerminalID && row.InterfaceID == InterfaceID select row).ToList<qmCounterDisplay>();
+                foreach (qmCounterDisplay display in displays)
                 {
-                    qmCounterDisplay trmnew = new qmCounterDisplay()
+                    qmCounterDisplay copy = new qmCounterDisplay()
                     {
-                        ArabicTime = itrm.ArabicTime,
-                        TerminalID = itrm.TerminalID,
-                        ArrowDirection = itrm.ArrowDirection,
-                        Contrast = itrm.Contrast,
-                        CounterDisplayID = itrm.CounterDisplayID,
-                        DimmingTime = itrm.DimmingTime,
-                        DisplayID = itrm.DisplayID,
-                        FakeID = itrm.FakeID,
-                        FlashCount = itrm.FlashCount,
-                        ImageMethod = itrm.ImageMethod,
-                        LogoIMG = itrm.LogoIMG,
-                        Model = itrm.Model,
-                        Protocol = itrm.Protocol,
-                        RightToLeft = itrm.RightToLeft,
-                        ScrollMessage = itrm.ScrollMessage,
-                        ScrollMessageTime = itrm.ScrollMessageTime,
-                        ShowServiceCode = itrm.ShowServiceCode,
-                        ShowTerminalNo = itrm.ShowTerminalNo,
-                        StandartFont = itrm.StandartFont,
+                        ArabicTime = display.ArabicTime,
+                        TerminalID = display.TerminalID,
+                        ArrowDirection = display.ArrowDirection,
+                        Contrast = display.Contrast,
+                        CounterDisplayID = display.CounterDisplayID,
+                        DimmingTime = display.DimmingTime,
+                        DisplayID = display.DisplayID,
+                        FakeID = display.FakeID,
+                        FlashCount = display.FlashCount,
+                        ImageMethod = display.ImageMethod,
+                        LogoIMG = display.LogoIMG,
+                        Model = display.Model,
+                        Protocol = display.Protocol,
+                        RightToLeft = display.RightToLeft,
+                        ScrollMessage = display.ScrollMessage,
+                        ScrollMessageTime = display.ScrollMessageTime,
+                        ShowServiceCode = display.ShowServiceCode,
+                        ShowTerminalNo = display.ShowTerminalNo,
+                        StandartFont = display.StandartFont,
                     };
-                    lst.Add(trmnew);
+                    lst.Add(copy);
                 }
             }
             return lst;
