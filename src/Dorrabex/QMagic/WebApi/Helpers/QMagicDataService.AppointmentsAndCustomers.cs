@@ -229,15 +229,15 @@ namespace Dorrabex.QMagic.WebApi.Helpers
                 foreach (qmTicket item in list)
                 {
                     qmAppointment app = entities.qmAppointment.Find(item.AppointmentID);
-                    int towhere = app.CheckInTime;
+                    int checkInMinutes = app.CheckInTime;
                     int hour = item.PrintTime.Hour;
                     for (int a = 0; a < app.CheckInTime / 60; a++)
                     {
-                        towhere = towhere - 60;
+                        checkInMinutes = checkInMinutes - 60;
                         hour = hour - 1;
                     }
 
-                    if (item.PrintTime.Minute > towhere)
+                    if (item.PrintTime.Minute > checkInMinutes)
                     {
                         if (DateTime.Now.Hour < hour)
                         {
@@ -254,7 +254,7 @@ namespace Dorrabex.QMagic.WebApi.Helpers
 
                     if (DateTime.Now < item.PrintTime)
                     {
-                        qmTicket tt = new qmTicket
+                        qmTicket appointment = new qmTicket
                         {
                             AppointmentID = item.AppointmentID,
                             CalledTerminalID = item.CalledTerminalID,
@@ -275,7 +275,7 @@ namespace Dorrabex.QMagic.WebApi.Helpers
                             TicketID = item.TicketID
                         };
 
-                        result.Add(tt);
+                        result.Add(appointment);
                     }
 
                 }
@@ -287,22 +287,22 @@ namespace Dorrabex.QMagic.WebApi.Helpers
 
         public TimeSpan CalculateWaitingTimes(int SegmentID)
         {
-            TimeSpan completetimespan = new TimeSpan();
+            TimeSpan total = new TimeSpan();
             using (QMagicEntities entities = new QMagicEntities())
             {
                 List<qmTicket> tickets = entities.qmTicket.Where(x => x.SegmentID == SegmentID && x.CallingTime != null).OrderByDescending(x => x.TicketID).Take(100).ToList();
 
                 foreach (qmTicket item in tickets)
                 {
-                    TimeSpan span = Convert.ToDateTime(item.CallingTime) - Convert.ToDateTime(item.PrintTime);
-                    completetimespan = completetimespan + span;
+                    TimeSpan span = Convert.ToDateTime(item.CallingTime) - item.PrintTime;
+                    total = total + span;
                 }
 
                 //Lets calculate the mean values
                 TimeSpan result = new TimeSpan();
-                if (completetimespan.Ticks > 0)
+                if (total.Ticks > 0)
                 {
-                    result = new TimeSpan(completetimespan.Ticks / tickets.Count);
+                    result = new TimeSpan(total.Ticks / tickets.Count);
                     if (result.Days > 0)
                     {
                         result = result.Subtract(new TimeSpan(result.Days, 0, 0, 0));
