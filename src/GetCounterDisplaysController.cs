@@ -14,16 +14,16 @@ namespace Dorrabex.QMagic.WebApi.Controllers
         [HttpGet]
         public List<qmCounterDisplay> Get(int InterfaceID)
         {
-            List<qmCounterDisplay> counterdisplaylist = new List<qmCounterDisplay>();
+            List<qmCounterDisplay> returnList = new List<qmCounterDisplay>();
             using (QMagicEntities db = new QMagicEntities())
             {
-                List<qmCounterDisplay> CounterDisplayList = db.qmCounterDisplay.Where(x => x.InterfaceID == InterfaceID).ToList();
-                foreach (qmCounterDisplay item in CounterDisplayList)
+                List<qmCounterDisplay> list = db.qmCounterDisplay.Where(x => x.InterfaceID == InterfaceID).ToList();
+                foreach (qmCounterDisplay item in list)
                 {
-                    counterdisplaylist.Add(new qmCounterDisplay { ArabicTime = item.ArabicTime, ArrowDirection = item.ArrowDirection, Contrast = item.Contrast, CounterDisplayID = item.CounterDisplayID, DimmingTime = item.DimmingTime, DisplayID = item.DisplayID, FakeID = item.FakeID, FlashCount = item.FlashCount, ImageMethod = item.ImageMethod, InterfaceID = item.InterfaceID, LogoIMG = item.LogoIMG, Model = item.Model, Protocol = item.Protocol, RightToLeft = item.RightToLeft, ScrollMessage = item.ScrollMessage, ScrollMessageTime = item.ScrollMessageTime, ShowServiceCode = item.ShowServiceCode, ShowTerminalNo = item.ShowTerminalNo, StandartFont = item.StandartFont, TerminalID = item.TerminalID });
+                    returnList.Add(new qmCounterDisplay { ArabicTime = item.ArabicTime, ArrowDirection = item.ArrowDirection, Contrast = item.Contrast, CounterDisplayID = item.CounterDisplayID, DimmingTime = item.DimmingTime, DisplayID = item.DisplayID, FakeID = item.FakeID, FlashCount = item.FlashCount, ImageMethod = item.ImageMethod, InterfaceID = item.InterfaceID, LogoIMG = item.LogoIMG, Model = item.Model, Protocol = item.Protocol, RightToLeft = item.RightToLeft, ScrollMessage = item.ScrollMessage, ScrollMessageTime = item.ScrollMessageTime, ShowServiceCode = item.ShowServiceCode, ShowTerminalNo = item.ShowTerminalNo, StandartFont = item.StandartFont, TerminalID = item.TerminalID });
                 }
             }
-            return counterdisplaylist;
+            return returnList;
         }
     }
 }

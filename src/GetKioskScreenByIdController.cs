@@ -9,11 +9,8 @@ namespace Dorrabex.QMagic.WebApi.Controllers
         [HttpGet]
         public qmScreenDesign GetKioskScreenById(int ScreenID)
         {
-            QMagicDataService uow = new QMagicDataService();
-
-            var KioskScreenDesign = uow.GetKioskScreenById(ScreenID);
-
-            return KioskScreenDesign;
+            var dataService = new QMagicDataService();
+            return dataService.GetKioskScreenById(ScreenID);
         }
     }
 }

@@ -16,7 +16,7 @@ namespace Dorrabex.QMagic.WebApi.Controllers
         {
             using (QMagicEntities db = new QMagicEntities())
             {
-                int count1 = (from x in db.qmTicket
+                int called = (from x in db.qmTicket
                               where x.ServiceID == ServiceID
                               && x.SegmentID == SegmentID
                               && x.PrintTime.Year == DateTime.Now.Year
@@ -27,14 +27,14 @@ namespace Dorrabex.QMagic.WebApi.Controllers
                               && x.CallingTime != null
                               select x).Count();
 
-                int count2 = (from x in db.qmTicket
+                int issued = (from x in db.qmTicket
                               where x.ServiceID == ServiceID
                               && x.SegmentID == SegmentID
                               && x.PrintTime.Year == DateTime.Now.Year
                               && x.PrintTime.Month == DateTime.Now.Month
                               && x.PrintTime.Day == DateTime.Now.Day
                               select x).Count();
-                return count1.ToString() + "/" + count2.ToString();
+                return called.ToString() + "/" + issued.ToString();
             }
         }
     }

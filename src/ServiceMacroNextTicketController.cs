@@ -10,10 +10,8 @@ namespace Dorrabex.QMagic.WebApi.Controllers
         [HttpGet]
         public List<qmTicket> Get(int TerminalID, int? MacroID)
         {
-            QMagicDataService uow = new QMagicDataService();
-
-            var AssignedTicket = uow.ServiceMacroNextTicket(TerminalID, MacroID);
-            return AssignedTicket;
+            var dataService = new QMagicDataService();
+            return dataService.ServiceMacroNextTicket(TerminalID, MacroID);
         }
     }
 }

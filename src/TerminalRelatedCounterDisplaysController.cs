@@ -10,10 +10,8 @@ namespace Dorrabex.QMagic.WebApi.Controllers
         [HttpGet]
         public List<qmCounterDisplay> Get(int TerminalID, int InterfaceID)
         {
-            QMagicDataService uow = new QMagicDataService();
-
-            var AssignedCounterDisplays = uow.TerminalRelatedCounterDisplays(TerminalID, InterfaceID);
-            return AssignedCounterDisplays;
+            var dataService = new QMagicDataService();
+            return dataService.TerminalRelatedCounterDisplays(TerminalID, InterfaceID);
         }
     }
 }

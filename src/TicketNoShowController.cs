@@ -9,10 +9,8 @@ namespace Dorrabex.QMagic.WebApi.Controllers
         [HttpPut]
         public bool TicketNoShow(int TicketID)
         {
-            QMagicDataService uow = new QMagicDataService();
-
-            var result = uow.TicketNoShow(TicketID);
-            return result;
+            var dataService = new QMagicDataService();
+            return dataService.TicketNoShow(TicketID);
         }
     }
 }

@@ -9,10 +9,8 @@ namespace Dorrabex.QMagic.WebApi.Controllers
         [HttpPost]
         public bool TransferToService(int TicketID, int TerminalID, int SegmentID)
         {
-            QMagicDataService uow = new QMagicDataService();
-
-            var result = uow.TransferToService(TicketID, TerminalID, SegmentID);
-            return result;
+            var dataService = new QMagicDataService();
+            return dataService.TransferToService(TicketID, TerminalID, SegmentID);
         }
     }
 }

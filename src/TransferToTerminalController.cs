@@ -9,10 +9,8 @@ namespace Dorrabex.QMagic.WebApi.Controllers
         [HttpPost]
         public bool TransferToTerminal(int TicketID, int TerminalID, int TransferTerminalID)
         {
-            QMagicDataService uow = new QMagicDataService();
-
-            var result = uow.TransferToTerminal(TicketID, TerminalID, TransferTerminalID);
-            return result;
+            var dataService = new QMagicDataService();
+            return dataService.TransferToTerminal(TicketID, TerminalID, TransferTerminalID);
         }
     }
 }
