@@ -36,11 +36,11 @@ namespace Dorrabex.QMagic.WebApi.Controllers
 
                     if (CallTicket != null)
                     {
-                        qmTransfer qmTransfer = db.qmTransfer.Where(x => x.TicketID == CallTicket.TicketID && (x.TransferCalled == null || x.TransferCalled == false)).FirstOrDefault();
-                        qmTransferService qmTransferService = db.qmTransferService.Where(x => x.TicketID == CallTicket.TicketID && (x.TransferCalled == null || x.TransferCalled == false)).FirstOrDefault();
-                        if (qmTransfer != null || qmTransferService != null)
+                        qmTransfer pendingTransfer = db.qmTransfer.Where(x => x.TicketID == CallTicket.TicketID && (x.TransferCalled == null || x.TransferCalled == false)).FirstOrDefault();
+                        qmTransferService pendingTransferService = db.qmTransferService.Where(x => x.TicketID == CallTicket.TicketID && (x.TransferCalled == null || x.TransferCalled == false)).FirstOrDefault();
+                        if (pendingTransfer != null || pendingTransferService != null)
                         {
-                            if (qmTransfer != null)
+                            if (pendingTransfer != null)
                             {
                                 var transfer = db.qmTransfer.Where(x => x.TicketID == CallTicket.TicketID && (x.TransferCalled == null || x.TransferCalled == false)).OrderByDescending(x => x.TicketID).FirstOrDefault();
                                 if (transfer.TransferCalled == null || transfer.TransferCalled == false)
@@ -57,7 +57,7 @@ namespace Dorrabex.QMagic.WebApi.Controllers
                                     transaction.Rollback();
                                 }
                             }
-                            else if (qmTransferService != null)
+                            else if (pendingTransferService != null)
                             {
                                 var transfer = db.qmTransferService.Where(x => x.TicketID == CallTicket.TicketID && (x.TransferCalled == null || x.TransferCalled == false)).OrderByDescending(x => x.TicketID).FirstOrDefault();
                                 if (transfer.TransferCalled == null || transfer.TransferCalled == false)

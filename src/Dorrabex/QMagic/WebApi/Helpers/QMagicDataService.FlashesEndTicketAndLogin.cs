@@ -16,7 +16,7 @@ namespace Dorrabex.QMagic.WebApi.Helpers
                 List<qmMainDisplayFlash> list = db.qmMainDisplayFlash.Where(x => x.MainDisplayID == MainDisplayID).OrderByDescending(x => x.MainDisplayFlashID).Take(GetCount).ToList();
                 foreach (qmMainDisplayFlash item in list)
                 {
-                    qmMainDisplayFlash o = new qmMainDisplayFlash
+                    qmMainDisplayFlash flash = new qmMainDisplayFlash
                     {
                         ArrowDirection = item.ArrowDirection,
                         MainDisplayFlashID = item.MainDisplayFlashID,
@@ -24,7 +24,7 @@ namespace Dorrabex.QMagic.WebApi.Helpers
                         TerminalID = item.TerminalID,
                         TicketID = item.TicketID
                     };
-                    sortedList.Add(o);
+                    sortedList.Add(flash);
                 }
 
 

@@ -126,9 +126,9 @@ namespace Dorrabex.QMagic.WebApi.Helpers
                                     && ( x.TransferCalled == null || x.TransferCalled == false )).Take(10);
                                     if (tRequests.Count() > 0)
                                     {
-                                        foreach (var qmTransferService in tRequests)
+                                        foreach (var transferService in tRequests)
                                         {
-                                            var tick = context.qmTicket.Find(qmTransferService.TicketID);
+                                            var tick = context.qmTicket.Find(transferService.TicketID);
                                             if (tick != null && tick.BranchID == terminal.BranchID)
                                             {
                                                 stList.Add(tick);
