@@ -64,30 +64,29 @@ namespace Dorrabex.QMagic.WebApi.Helpers
             {
                 using (QMagicEntities entities = new QMagicEntities())
                 {
-                    qmTicket process = entities.qmTicket.Find(TicketID);
-                    qmCustomer customer = entities.qmCustomer.Find(process.CustomerID);
-                    process.IsPrinted = true;
-                    entities.Entry(process).State = EntityState.Modified;
+                    qmTicket ticket = entities.qmTicket.Find(TicketID);
+                    ticket.IsPrinted = true;
+                    entities.Entry(ticket).State = EntityState.Modified;
                     entities.SaveChanges();
                     result = new qmTicket
                     {
-                        TicketID = process.TicketID,
-                        AppointmentID = process.AppointmentID,
-                        AutoTransferRuleID = process.AutoTransferRuleID,
-                        BranchID = process.BranchID,
-                        CalledTerminalID = process.CalledTerminalID,
-                        CalledUserID = process.CalledUserID,
-                        CallingTime = process.CallingTime,
-                        CustomerID = process.CustomerID,
-                        EndTime = process.EndTime,
+                        TicketID = ticket.TicketID,
+                        AppointmentID = ticket.AppointmentID,
+                        AutoTransferRuleID = ticket.AutoTransferRuleID,
+                        BranchID = ticket.BranchID,
+                        CalledTerminalID = ticket.CalledTerminalID,
+                        CalledUserID = ticket.CalledUserID,
+                        CallingTime = ticket.CallingTime,
+                        CustomerID = ticket.CustomerID,
+                        EndTime = ticket.EndTime,
                         IsPrinted = true,
-                        NoShow = process.NoShow,
-                        PrintTime = process.PrintTime,
-                        SegmentID = process.SegmentID,
-                        TicketPrefix = process.TicketPrefix,
-                        TicketNumber = process.TicketNumber,
-                        TicketNote = process.TicketNote,
-                        ServiceID = process.ServiceID
+                        NoShow = ticket.NoShow,
+                        PrintTime = ticket.PrintTime,
+                        SegmentID = ticket.SegmentID,
+                        TicketPrefix = ticket.TicketPrefix,
+                        TicketNumber = ticket.TicketNumber,
+                        TicketNote = ticket.TicketNote,
+                        ServiceID = ticket.ServiceID
                     };
                 }
             }
